@@ -108,7 +108,7 @@ namespace Velleto.Util.Dbmap
 			ISession session=(NHSessionFactory.getInstance().getSession());
 			try
 			{
-				return session.Find(hql);
+				return session.CreateQuery(hql).List();
 			}
 			catch(Exception ex)
 			{

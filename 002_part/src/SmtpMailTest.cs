@@ -58,7 +58,7 @@ namespace Velleto.Util.Test
 			Console.WriteLine(System.DateTime.Now.Millisecond + System.DateTime.Now.Second);
 		}
 
-		[Test]
+		[Test, Platform("Win")]
 		public void DirectoryTest()
 		{
 			string[] dirs = System.IO.Directory.GetFileSystemEntries(@"E:\webhost", "sampleftp_*");

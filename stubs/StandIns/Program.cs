@@ -1,0 +1,32 @@
+// Stand-ins for outside servers, one process per server:
+//   StandIns.exe smtp <port> <user> <password> <maildir>   - the SMTP server of SmtpMail
+//   StandIns.exe hostadmin <url-prefix> <password>          - the XML host-admin API of XmlClient
+using System;
+
+namespace StandIns
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            switch (args.Length > 0 ? args[0] : "")
+            {
+                case "smtp":
+                    new SmtpServer(int.Parse(args[1]), args[2], args[3], args[4]).Run();
+                    return 0;
+                case "hostadmin":
+                    new HostAdmin(args[1], args[2]).Run();
+                    return 0;
+            }
+            Console.Error.WriteLine("usage: StandIns.exe smtp|hostadmin ...");
+            return 2;
+        }
+
+        public static string Md5(string text, string encoding)
+        {
+            byte[] hash = System.Security.Cryptography.MD5.Create()
+                .ComputeHash(System.Text.Encoding.GetEncoding(encoding).GetBytes(text));
+            return BitConverter.ToString(hash).Replace("-", "").ToLower();
+        }
+    }
+}

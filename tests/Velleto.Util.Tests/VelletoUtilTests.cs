@@ -1,0 +1,175 @@
+using System;
+using System.Collections;
+using System.Data;
+using System.IO;
+using System.Text;
+using NUnit.Framework;
+using Velleto.Util.Common;
+using Velleto.Util.Dbmap;
+
+namespace Velleto.Util.Test
+{
+	public class SampleMap : DbmapAbstract
+	{
+		public SampleMap()
+		{
+			Add("Name", new DbmapValue(typeof(string)));
+			Add("Count", new DbmapValue(typeof(int)));
+		}
+	}
+
+	[TestFixture]
+	public class DbmapTest
+	{
+		[Test]
+		public void CloneCopiesEveryKeyAndChangeAreaListsOnlyChangedKeys()
+		{
+			SampleMap old = new SampleMap();
+			old["Name"] = "a";
+			SampleMap copy = (SampleMap)DbmapFactory.CloneDbmap(old);
+			Assert.AreEqual("a", copy["Name"]);
+			Assert.AreEqual(0, copy["Count"]);
+			Assert.AreEqual(0, DbmapFactory.GetChangeArea(old, copy).Count);
+
+			copy["Count"] = 5;
+			IDictionary change = DbmapFactory.GetChangeArea(old, copy);
+			Assert.AreEqual(1, change.Count);
+			Assert.AreEqual(5, change["Count"]);
+
+			SampleMap empty = new SampleMap();
+			empty["Name"] = null;
+			Assert.AreEqual("a", DbmapFactory.GetChangeArea(empty, old)["Name"]);
+		}
+
+		[Test]
+		public void UnknownKeyReadsNullAndCannotBeSet()
+		{
+			SampleMap map = new SampleMap();
+			Assert.IsNull(map["Nope"]);
+			Assert.Throws<Exception>(() => map["Nope"] = 1);
+		}
+
+		[Test]
+		public void ValueDefaultsByType()
+		{
+			Assert.AreEqual(false, new DbmapValue(typeof(bool)).Value);
+			Assert.AreEqual(0, new DbmapValue(typeof(long)).Value);
+			Assert.IsNull(new DbmapValue(typeof(string)).Value);
+			Assert.IsNull(new DbmapValue(typeof(string)).ToString());
+			Assert.AreEqual("x", new DbmapValue(typeof(string), "x").ToString());
+		}
+	}
+
+	[TestFixture]
+	public class CommonTest
+	{
+		[Test]
+		public void DropListTableTakesDictionaryListAndNulls()
+		{
+			DropListTableFactory factory = new DropListTableFactory();
+			Hashtable ht = new Hashtable();
+			ht["v1"] = "t1";
+			factory.Add(ht);
+			factory.Add(new ArrayList { "same" });
+			factory.Add(null, null);
+			DataTable dt = factory.GetDataTable();
+			Assert.AreEqual(3, dt.Rows.Count);
+			Assert.AreEqual("t1", dt.Rows[0]["Text"]);
+			Assert.AreEqual("v1", dt.Rows[0]["Value"]);
+			Assert.AreEqual("same", dt.Rows[1]["Text"]);
+			Assert.AreEqual("", dt.Rows[2]["Value"]);
+			Assert.AreEqual(0, factory.GetDataTable().Rows.Count);
+		}
+
+		[Test]
+		public void RegParseReadsGb2312FilesOfAFolderTree()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "regparse" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(Path.Combine(dir, "sub"));
+			Encoding gb = Encoding.GetEncoding("GB2312");
+			File.WriteAllText(Path.Combine(dir, "a.txt"), "联系 A@Example.com 和 b@example.com\r\n\r\n再次 a@example.com", gb);
+			File.WriteAllText(Path.Combine(dir, "sub", "b.txt"), "邮箱：c@example.com", gb);
+			RegParse parse = new RegParse();
+			string regex = @"(?<mail>[\w.]+@[\w.]+)";
+
+			IList list = parse.ParseDirectory(dir, regex, "mail");
+			CollectionAssert.AreEquivalent(new[] { "a@example.com", "b@example.com", "c@example.com" }, list);
+
+			string outFile = Path.Combine(dir, "out.txt");
+			parse.WriteDesData(outFile, new ArrayList { "甲", " 甲 ", "乙" });
+			CollectionAssert.AreEqual(new[] { "甲", "乙" }, parse.RoadDesData(outFile));
+			Assert.AreEqual(0, parse.ParseFile(Path.Combine(dir, "none.txt"), regex, "mail").Count);
+			Directory.Delete(dir, true);
+		}
+
+		[Test]
+		public void Md5OfTheGivenEncoding()
+		{
+			Assert.AreEqual("900150983cd24fb0d6963f7d28e17f72", Md5Ency.Md5("abc", "GB2312"));
+			Assert.AreEqual("bcce109775e8e1972e9f5fcda3e12895", Md5Ency.Md5("中文", "GB2312"));
+		}
+
+		[Test]
+		public void ExecRunsACommandAndKeepsTheError()
+		{
+			Exec exec = new Exec();
+			Assert.AreEqual("hello\n", exec.Execute("echo", "hello"));
+			Assert.IsNull(exec.Execute("no-such-command-here", ""));
+			Assert.IsNotEmpty(exec.ErrMessage);
+		}
+	}
+
+	[TestFixture]
+	public class MailAndXmlTest
+	{
+		private static SmtpMail NewMail(string password)
+		{
+			SmtpMail mail = new SmtpMail();
+			mail.From = "sys@sender.example";
+			mail.FromName = "Sender";
+			mail.Charset = "GB2312";
+			mail.Subject = "unit " + Guid.NewGuid().ToString("N");
+			mail.MailServer = "mail.sender.example";
+			mail.MailServerUserName = "sys@sender.example";
+			mail.MailServerPassword = password;
+			mail.AddRecipient("one@recipient.example");
+			mail.AddRecipient("two@recipient.example");
+			mail.Body = "正文";
+			return mail;
+		}
+
+		[Test]
+		public void TheServerReceivesTheMailOnlyWithTheRightPassword()
+		{
+			SmtpMail mail = NewMail("<smtp-password>");
+			Assert.IsTrue(mail.Send());
+			string received = null;
+			foreach (string file in Directory.GetFiles(Environment.GetEnvironmentVariable("SMTP_MAILDIR")))
+			{
+				string text = File.ReadAllText(file);
+				if (text.Contains(mail.Subject))
+					received = text;
+			}
+			Assert.IsNotNull(received);
+			StringAssert.Contains("RCPT TO:<one@recipient.example>", received);
+			StringAssert.Contains("RCPT TO:<two@recipient.example>", received);
+			StringAssert.Contains("gb2312", received.ToLower());
+			StringAssert.Contains("text/plain", received);
+
+			Assert.IsFalse(NewMail("wrong").Send());
+		}
+
+		[Test]
+		public void HostAdminAcceptsTheBuiltChecksumOnly()
+		{
+			string url = "http://iisadmin.host.example/host/";
+			XmlRequestBuilder xrb = new XmlRequestBuilder("7", "pass", "BindDomain");
+			xrb.AddDataItem("FtpUser", "sampleftp");
+			xrb.AddDataItem("DomainList", "customer.example");
+			StringAssert.Contains("<code>200</code>", XmlClient.SendXmlData(url, xrb.XmlString, "GB2312"));
+
+			xrb = new XmlRequestBuilder("7", "other", "BindDomain");
+			StringAssert.Contains("<code>403</code>", XmlClient.SendXmlData(url, xrb.XmlString, "GB2312"));
+		}
+	}
+}
