@@ -130,7 +130,7 @@ namespace SiteBuilder.Modules
         {
             try
             {
-                SharpTemplate act = new SharpTemplate<SharpTemplate.Config.ProMeshHtml>();
+                SharpTemplate act = new SharpTemplate<Activa.SharpTemplate.Config.ProMeshHtml>();
                 if ((tplstring == null) || (tplstring.Trim() == ""))
                 {
                     tplstring = "...";
