@@ -18,8 +18,10 @@ for port in 25 80; do
 done
 
 NUNIT=$(dotnet nuget locals global-packages --list | sed 's/^[^:]*: *//')nunit.consolerunner/3.16.3/tools/nunit3-console.exe
+export MONO_IOMAP=all
 mono "$NUNIT" --noheader --work="$RUN" \
-  "$ROOT/tests/Velleto.Util.Tests/bin/Release/net48/Velleto.Util.Tests.dll" | tee "$RUN/nunit.log"
+  "$ROOT/tests/Velleto.Util.Tests/bin/Release/net48/Velleto.Util.Tests.dll" \
+  "$ROOT/tests/SiteBuilder.Tests/bin/Release/net48/SiteBuilder.Tests.dll" | tee "$RUN/nunit.log"
 rc=${PIPESTATUS[0]}
 kill $(jobs -p) 2>/dev/null
 sed -n 's/.*Test Count: \([0-9]*\), Passed: \([0-9]*\), Failed: \([0-9]*\).*/\2 passed, \3 failed/p' "$RUN/nunit.log" | tail -1

@@ -2,7 +2,7 @@ using System;
 using System.Web;
 using System.IO;
 using ICSharpCode.SharpZipLib.Zip;
-using ICSharpCode.SharpZipLib.Checksums;
+using ICSharpCode.SharpZipLib.Checksum;
 using System.Runtime.CompilerServices;
 
 namespace SharpZipLib

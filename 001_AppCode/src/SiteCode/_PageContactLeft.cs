@@ -51,22 +51,22 @@ namespace SiteBuilder.Web
 
             while (reader.MoveNext())
             {
-                if (reader.GetInt("PageType") == (int)PageType.组织机构 && reader.GetString("Content").Length > 0)
+                if (reader.GetInt("PageType") == (int)Core.Constants.PageType.Histology && reader.GetString("Content").Length > 0)
                 {
                     context.Set("pHistology", true);
                 }
 
-                else if (reader.GetInt("PageType") == (int)PageType.企业文化 && reader.GetString("Content").Length > 0)
+                else if (reader.GetInt("PageType") == (int)Core.Constants.PageType.Culture && reader.GetString("Content").Length > 0)
                 {
                     context.Set("pCulture", true);
                 }
 
-                else if (reader.GetInt("PageType") == (int)PageType.企业发展 && reader.GetString("Content").Length > 0)
+                else if (reader.GetInt("PageType") == (int)Core.Constants.PageType.Growth && reader.GetString("Content").Length > 0)
                 {
                     context.Set("pGrowth", true);
                 }
 
-                else if (reader.GetInt("PageType") == (int)PageType.企业招聘 && reader.GetString("Content").Length > 0)
+                else if (reader.GetInt("PageType") == (int)Core.Constants.PageType.Jobs && reader.GetString("Content").Length > 0)
                 {
                     context.Set("pJobs", true);
                 }

@@ -60,7 +60,7 @@ namespace SiteBuilder.Web
             {
                 string sWhere = "SiteID = " + _siteInfo.GetInt("SiteID");
 
-                sWhere += " AND PageType = " + (int)PageType.页脚;
+                sWhere += " AND PageType = " + (int)Core.Constants.PageType.Foot;
 
                 DbLib lib = Common.GetDbLib();
 

@@ -5,10 +5,6 @@ using SiteBuilder.Web.SiteAdmin;
 using Velleto;
 using Velleto.Common;
 using Velleto.Db;
-using Velleto.Global;
-using Velleto.Net;
-using Velleto.Security;
-using SiteBuilder.Web.RuleEngine;
 using System.Text;
 using System.Web.SessionState;
 
@@ -75,7 +71,7 @@ namespace SiteBuilder.Web
             {
                 string sWhere = "SiteID = " + _siteInfo.GetInt("SiteID");
 
-                sWhere += " AND PageType = " + (int)PageType.页头;
+                sWhere += " AND PageType = " + (int)Core.Constants.PageType.Top;
 
                 DataTable dt = dbLib.GetData("select top 1 * from tbl_SinglePage" + Common.GetLeftByLang("tbl_SinglePage", "PageID", "PageID_1") + " where " + sWhere);
 

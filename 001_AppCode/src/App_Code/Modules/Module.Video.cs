@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using SiteBuilder.Web;
-using Velleto.Data;
 using Velleto.Db;
 using Velleto.Common;
 

@@ -119,7 +119,7 @@ namespace SiteBuilder.Modules
 			int StartRcd = (pageno - 1) * pagesize;
 			string wherestr = "tbl_Down.SiteID = "+dataAdapter.WebSiteInfo.GetString("SiteID")+" AND Status = 1 ";
 			if (this.Param_ClassID > 0) { wherestr = wherestr + " AND " + 
-			dataAdapter.GetClassSql(dataAdapter.GetProductCls(this.Param_ClassID), this.Param_ClassID); }
+			dataAdapter.GetClassSql(dataAdapter.GetDownloadCls(this.Param_ClassID), this.Param_ClassID); }
 
 			if (this.Param_ShowPager > 0)
 			{

@@ -7,7 +7,7 @@ using System.Reflection;
 using System.Data;
 using Velleto.Db;
 using Velleto.Common;
-using SiteBuilder.Core.Constants;
+using static SiteBuilder.Core.Constants;
 namespace SiteBuilder.Modules
 {
     /// <summary>

@@ -626,7 +626,7 @@ namespace Velleto.Common
             foreach (string srcFile in srcFiles)
             {
                 if (IsExclude(srcFile, ExcludeStr)) continue;
-                File.Copy(srcFile, Dest + "\\" + srcFile.Substring(srcFile.LastIndexOf("\\") + 1));
+                File.Copy(srcFile, Dest + "\\" + Path.GetFileName(srcFile));
             }
             //目录拷贝
             string[] srcDirs = Directory.GetDirectories(Src );
@@ -634,7 +634,7 @@ namespace Velleto.Common
             {
                 string fromDir = srcDir;
                 if (IsExclude(fromDir, ExcludeStr)) continue;
-                string destDir = Dest + "\\" + srcDir.Substring(srcDir.LastIndexOf("\\") + 1);
+                string destDir = Dest + "\\" + Path.GetFileName(srcDir);
                 CopyFolder(fromDir, destDir,  OverWrite,ExcludeStr);
             }
 
