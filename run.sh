@@ -3,10 +3,12 @@
 #   install  Debian packages (only those missing) and the NuGet restore
 #   build    the whole solution (SiteBuilder.slnx)
 #   test     install, build, then run every NUnit test under Mono
+#   start    create the database if absent, start the site (nginx + Mono FastCGI) and the stand-ins
+#   stop     stop what start started
 set -euo pipefail
 cd "$(dirname "$0")"
 ROOT=$PWD
-DEBS="mono-complete mono-fastcgi-server4 nginx-light unixodbc libsqliteodbc libopencc1.1 sqlite3 iproute2 util-linux"
+DEBS="curl mono-complete mono-fastcgi-server4 nginx-light unixodbc libsqliteodbc libopencc1.1 sqlite3 iproute2 util-linux"
 
 install() {
   local missing=""
@@ -28,6 +30,31 @@ test() {
   # the tests' outside servers answer on loopback under their own host names: a private
   # network and mount namespace with its own hosts file, the machine's stays as it is
   unshare --mount --net bash tests/run-tests.sh
+}
+
+PORT=${PORT:-8080}
+RUN=$ROOT/.run/site
+
+start() {
+  mkdir -p "$RUN" web/App_Data
+  if [ ! -f web/App_Data/sitebuilder.db ]; then
+    sqlite3 web/App_Data/sitebuilder.db < db/schema.sql
+    sqlite3 web/App_Data/sitebuilder.db < db/seed.sql
+  fi
+  sed -e "s#@PORT@#$PORT#g" -e "s#@ROOT@#$ROOT#g" -e "s#@RUN@#$RUN#g" conf/nginx.conf > "$RUN/nginx.conf"
+  MONO_IOMAP=all MONO_MANAGED_WATCHER=disabled nohup fastcgi-mono-server4 /applications=/:"$ROOT/web" /socket=tcp:127.0.0.1:9000 \
+    > "$RUN/mono.log" 2>&1 & echo $! > "$RUN/mono.pid"
+  nginx -c "$RUN/nginx.conf"
+  for i in $(seq 150); do
+    [ "$(curl -s -o /dev/null -w "%{http_code}" "http://localhost:$PORT/admin/login.aspx")" = 200 ] && break; sleep 1
+  done
+  echo "SiteBuilder: http://localhost:$PORT/   admin: http://localhost:$PORT/admin/login.aspx (admin / sitebuilder)"
+}
+
+stop() {
+  [ -f "$RUN/nginx.pid" ] && kill "$(cat "$RUN/nginx.pid")" 2>/dev/null
+  [ -f "$RUN/mono.pid" ] && kill "$(cat "$RUN/mono.pid")" 2>/dev/null
+  rm -f "$RUN"/*.pid
 }
 
 "${1:-test}"

@@ -17,12 +17,19 @@ for port in 25 80; do
   for i in $(seq 50); do (exec 3<>/dev/tcp/127.0.0.1/$port) 2>/dev/null && break; sleep 0.2; done
 done
 
+# the site, on a fresh database
+rm -f "$ROOT/web/App_Data/sitebuilder.db"
+"$ROOT/run.sh" start
+export SITE_URL=http://localhost:8080/
+
 NUNIT=$(dotnet nuget locals global-packages --list | sed 's/^[^:]*: *//')nunit.consolerunner/3.16.3/tools/nunit3-console.exe
 export MONO_IOMAP=all
-mono "$NUNIT" --noheader --work="$RUN" \
+mono "$NUNIT" --noheader --agents=1 --work="$RUN" \
   "$ROOT/tests/Velleto.Util.Tests/bin/Release/net48/Velleto.Util.Tests.dll" \
-  "$ROOT/tests/SiteBuilder.Tests/bin/Release/net48/SiteBuilder.Tests.dll" | tee "$RUN/nunit.log"
+  "$ROOT/tests/SiteBuilder.Tests/bin/Release/net48/SiteBuilder.Tests.dll" \
+  "$ROOT/tests/Site.Tests/bin/Release/net48/Site.Tests.dll" | tee "$RUN/nunit.log"
 rc=${PIPESTATUS[0]}
+"$ROOT/run.sh" stop
 kill $(jobs -p) 2>/dev/null
 sed -n 's/.*Test Count: \([0-9]*\), Passed: \([0-9]*\), Failed: \([0-9]*\).*/\2 passed, \3 failed/p' "$RUN/nunit.log" | tail -1
 exit $rc

@@ -593,6 +593,7 @@ namespace Velleto.Common
         {
             if (ExcludeStr == null) return false;
             ExcludeStr = ExcludeStr.Replace("/", "\\");
+            path = path.Replace("/", "\\");
             string[] strs = ExcludeStr.Split(new char[] { ',' });
             for (int i = 0; i < strs.Length;i++ )
             {
