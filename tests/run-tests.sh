@@ -20,7 +20,7 @@ done
 # the site, on a fresh database
 rm -f "$ROOT/web/App_Data/sitebuilder.db"
 "$ROOT/run.sh" start
-export SITE_URL=http://localhost:8080/
+export SITE_URL=http://localhost:8080/ SITE_DB=$ROOT/web/App_Data/sitebuilder.db
 
 NUNIT=$(dotnet nuget locals global-packages --list | sed 's/^[^:]*: *//')nunit.consolerunner/3.16.3/tools/nunit3-console.exe
 export MONO_IOMAP=all
