@@ -45,6 +45,9 @@ start() {
   MONO_IOMAP=all MONO_MANAGED_WATCHER=disabled nohup fastcgi-mono-server4 /applications=/:"$ROOT/web" /socket=tcp:127.0.0.1:9000 \
     > "$RUN/mono.log" 2>&1 & echo $! > "$RUN/mono.pid"
   nginx -c "$RUN/nginx.conf"
+  # stand-ins for the outside servers the site calls (README)
+  nohup mono stubs/StandIns/bin/Release/net48/StandIns.exe biz91 http://127.0.0.1:8091/ "$RUN/biz91.xml" \
+    > "$RUN/biz91.log" 2>&1 & echo $! > "$RUN/biz91.pid"
   for i in $(seq 150); do
     [ "$(curl -s -o /dev/null -w "%{http_code}" "http://localhost:$PORT/admin/login.aspx")" = 200 ] && break; sleep 1
   done
@@ -52,8 +55,9 @@ start() {
 }
 
 stop() {
-  [ -f "$RUN/nginx.pid" ] && kill "$(cat "$RUN/nginx.pid")" 2>/dev/null
-  [ -f "$RUN/mono.pid" ] && kill "$(cat "$RUN/mono.pid")" 2>/dev/null
+  for p in nginx mono biz91; do
+    [ -f "$RUN/$p.pid" ] && { kill "$(cat "$RUN/$p.pid")" 2>/dev/null || true; }
+  done
   rm -f "$RUN"/*.pid
 }
 

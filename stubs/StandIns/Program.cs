@@ -1,6 +1,7 @@
 // Stand-ins for outside servers, one process per server:
 //   StandIns.exe smtp <port> <user> <password> <maildir>   - the SMTP server of SmtpMail
 //   StandIns.exe hostadmin <url-prefix> <password>          - the XML host-admin API of XmlClient
+//   StandIns.exe biz91 <url-prefix> <data-file>             - the 91Biz gateway of SEOClass
 using System;
 
 namespace StandIns
@@ -17,8 +18,11 @@ namespace StandIns
                 case "hostadmin":
                     new HostAdmin(args[1], args[2]).Run();
                     return 0;
+                case "biz91":
+                    new Biz91Gateway(args[1], args[2]).Run();
+                    return 0;
             }
-            Console.Error.WriteLine("usage: StandIns.exe smtp|hostadmin ...");
+            Console.Error.WriteLine("usage: StandIns.exe smtp|hostadmin|biz91 ...");
             return 2;
         }
 

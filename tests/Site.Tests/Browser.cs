@@ -15,6 +15,12 @@ namespace Site.Tests
         public static readonly string Site = Environment.GetEnvironmentVariable("SITE_URL") ?? "http://localhost:8080/";
         public static readonly Encoding Gb = Encoding.GetEncoding("gb2312");
         private readonly CookieContainer cookies = new CookieContainer();
+        private readonly string site;
+
+        public Browser(string site = null)
+        {
+            this.site = site ?? Site;
+        }
 
         public HttpStatusCode Status;
         public string Location;
@@ -48,7 +54,7 @@ namespace Site.Tests
 
         private string Send(string path, string body)
         {
-            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(new Uri(new Uri(Site), path));
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(new Uri(new Uri(site), path));
             request.CookieContainer = cookies;
             request.AllowAutoRedirect = false;
             request.Proxy = null;
