@@ -52,3 +52,7 @@ insert into tbl_Modules (ModuleID, SiteID, ModuleType, Title, Title_en, Location
  (17, 1, 'ModuleText', '新闻页专属', 'News only', 'Main', '1952df0b93aca3d498e251268ec748fa', 10, 1, 1, '<Params><Text>只在新闻页显示</Text><Text_en>Only on the news page</Text_en></Params>'),
  (18, 1, 'ModuleText', '新闻类页面', 'News pages', 'Main', 'ALL_News', 11, 1, 1, '<Params><Text>新闻类页面显示</Text><Text_en>On news pages</Text_en></Params>'),
  (19, 1, 'ModuleText', '未发布', 'Draft', 'Main', 'ALL', 12, 1, 0, '<Params><Text>草稿模块</Text><Text_en>Draft</Text_en></Params>');
+-- products for the shop cart
+insert into tbl_Product values (1, 1, 12.5), (2, 1, 100), (3, 1, 0.5);
+insert into tbl_Product_cn values (1, 1, '钢管'), (2, 1, '钢板'), (3, 1, '螺丝');
+insert into tbl_Product_en values (1, 1, 'Steel pipe'), (2, 1, 'Steel plate'), (3, 1, 'Screw');

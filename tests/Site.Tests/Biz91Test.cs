@@ -88,19 +88,10 @@ namespace Site.Tests
         public void NewsAndProductsAreSynchronised()
         {
             Registered();
-            // the public calls, made inside the running site by a page that lives only for this test
-            string page = Path.Combine(Path.GetDirectoryName(Environment.GetEnvironmentVariable("SITE_DB")), "..", "synctest.aspx");
-            File.WriteAllText(page, "<%@ Page Language=\"C#\" %><%= new SEOClass.Biz91().SynNews(7) %>|<%= new SEOClass.Biz91().SynProduct(3) %>");
-            try
-            {
-                string answer = new Browser().Post("synctest.aspx", "tbTitle", "公司新闻", "tbAuthor", "编辑", "tbContent", "正文",
-                    "tbName", "钢管", "tbPrice", "12.5", "tbModel", "A-1", "Bigimgfile", "b.jpg", "Smallimgfile", "s.jpg", "fClass", "1", "sClass", "2");
-                Assert.AreEqual("\\n同步至91Biz成功！|\\n同步至91Biz成功！", answer);
-            }
-            finally
-            {
-                File.Delete(page);
-            }
+            string answer = new Browser().InSite("<%= new SEOClass.Biz91().SynNews(7) %>|<%= new SEOClass.Biz91().SynProduct(3) %>",
+                "tbTitle", "公司新闻", "tbAuthor", "编辑", "tbContent", "正文", "tbName", "钢管", "tbPrice", "12.5", "tbModel", "A-1",
+                "Bigimgfile", "b.jpg", "Smallimgfile", "s.jpg", "fClass", "1", "sClass", "2");
+            Assert.AreEqual("\\n同步至91Biz成功！|\\n同步至91Biz成功！", answer);
             string kept = File.ReadAllText(Environment.GetEnvironmentVariable("BIZ91_DATA"));
             StringAssert.Contains("<Title>公司新闻</Title>", kept);
             StringAssert.Contains("<Content>正文</Content>", kept);

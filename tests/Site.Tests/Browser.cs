@@ -90,6 +90,22 @@ namespace Site.Tests
             return BitConverter.ToString(hash).Replace("-", "").ToLower();
         }
 
+        /// <summary>Runs a public call inside the running site, in a page that lives only for this call.</summary>
+        public string InSite(string pageBody, params string[] fields)
+        {
+            string name = "intest" + Guid.NewGuid().ToString("N") + ".aspx";
+            string page = Path.Combine(Path.GetDirectoryName(Environment.GetEnvironmentVariable("SITE_DB")), "..", name);
+            File.WriteAllText(page, "<%@ Page Language=\"C#\" %>" + pageBody);
+            try
+            {
+                return Post(name, fields);
+            }
+            finally
+            {
+                File.Delete(page);
+            }
+        }
+
         public Browser SignIn()
         {
             Post("admin/login.aspx", "UserName", "admin", "Password", "sitebuilder");
