@@ -1,7 +1,7 @@
 -- SiteBuilder seed: one site bound to localhost (active, no SN, its term long past), its admins, the skins.
 -- Passwords are stored as the login page checks them: Cryptography.RC2Encrypt.
-insert into tbl_Site (SiteID, DomainName, DomainName2, Status, Skin, SN, fSNProd, fIDProd, ExTime, Logo, Banner, Tel, SmtpMail, PostCode, ICP)
-  values (1, 'localhost', 'localhost', 3, 'default', '', '', 3104, '2001-01-01 00:00:00', 'logo.gif', 'banner.jpg', '010-12345678', 'info@site.example', '100000', 'ICP-000000');
+insert into tbl_Site (SiteID, DomainName, DomainName2, Status, Skin, SN, fSNProd, fIDProd, ExTime, Logo, Banner, Tel, SmtpMail, PostCode, ICP, SmsUserID, SmsPassword)
+  values (1, 'localhost', 'localhost', 3, 'default', '', '', 3104, '2001-01-01 00:00:00', 'logo.gif', 'banner.jpg', '010-12345678', 'info@site.example', '100000', 'ICP-000000', 'sitebuilder', 'sms-pass');
 insert into tbl_Site_cn values (1, '示例企业网站', '示例科技有限公司', '北京市海淀区示例路1号', '示例,企业');
 insert into tbl_Site_en values (1, 'Sample Company Site', 'Sample Technology Co., Ltd.', '1 Sample Road, Beijing', 'sample,company');
 -- admin / sitebuilder (all rights); editor / editor (inactive)

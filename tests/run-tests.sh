@@ -18,9 +18,10 @@ for port in 25 80; do
 done
 
 # the site, on a fresh database
-rm -f "$ROOT/web/App_Data/sitebuilder.db" "$ROOT/.run/site/biz91.xml"
+rm -f "$ROOT/web/App_Data/sitebuilder.db" "$ROOT/.run/site/biz91.xml" "$ROOT/.run/site/sms-records.txt"
 "$ROOT/run.sh" start
-export SITE_URL=http://localhost:8080/ SITE_DB=$ROOT/web/App_Data/sitebuilder.db BIZ91_DATA=$ROOT/.run/site/biz91.xml
+export SITE_URL=http://localhost:8080/ SITE_DB=$ROOT/web/App_Data/sitebuilder.db BIZ91_DATA=$ROOT/.run/site/biz91.xml \
+  SMS_RECORDS=$ROOT/.run/site/sms-records.txt
 
 NUNIT=$(dotnet nuget locals global-packages --list | sed 's/^[^:]*: *//')nunit.consolerunner/3.16.3/tools/nunit3-console.exe
 export MONO_IOMAP=all

@@ -2,7 +2,9 @@
 //   StandIns.exe smtp <port> <user> <password> <maildir>   - the SMTP server of SmtpMail
 //   StandIns.exe hostadmin <url-prefix> <password>          - the XML host-admin API of XmlClient
 //   StandIns.exe biz91 <url-prefix> <data-file>             - the 91Biz gateway of SEOClass
+//   StandIns.exe sms <port> <records-file> <user:password:balance>... - the 72dns SMS gateway of Sms
 using System;
+using System.Linq;
 
 namespace StandIns
 {
@@ -21,8 +23,11 @@ namespace StandIns
                 case "biz91":
                     new Biz91Gateway(args[1], args[2]).Run();
                     return 0;
+                case "sms":
+                    new SmsGateway(int.Parse(args[1]), args[2], args.Skip(3).ToArray()).Run();
+                    return 0;
             }
-            Console.Error.WriteLine("usage: StandIns.exe smtp|hostadmin|biz91 ...");
+            Console.Error.WriteLine("usage: StandIns.exe smtp|hostadmin|biz91|sms ...");
             return 2;
         }
 
