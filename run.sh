@@ -5,6 +5,7 @@
 #   test     install, build, then run every NUnit test under Mono
 #   start    create the database if absent, start the site (nginx + Mono FastCGI) and the stand-ins
 #   stop     stop what start started
+#   example  run the Velleto.Util example (examples/DbmapExample) on a fresh database
 set -euo pipefail
 cd "$(dirname "$0")"
 ROOT=$PWD
@@ -63,6 +64,11 @@ stop() {
     [ -f "$RUN/$p.pid" ] && { kill "$(cat "$RUN/$p.pid")" 2>/dev/null || true; }
   done
   rm -f "$RUN"/*.pid
+}
+
+example() {
+  mkdir -p .run/example && cd .run/example
+  mono "$ROOT/examples/DbmapExample/bin/Release/net48/DbmapExample.exe"
 }
 
 "${1:-test}"

@@ -25,7 +25,7 @@ export SITE_URL=http://localhost:8080/ SITE_DB=$ROOT/web/App_Data/sitebuilder.db
   SMS_RECORDS=$ROOT/.run/site/sms-records.txt
 
 NUNIT=$(dotnet nuget locals global-packages --list | sed 's/^[^:]*: *//')nunit.consolerunner/3.16.3/tools/nunit3-console.exe
-export MONO_IOMAP=all
+export MONO_IOMAP=all DBMAP_EXAMPLE=$ROOT/examples/DbmapExample/bin/Release/net48/DbmapExample.exe
 mono "$NUNIT" --noheader --agents=1 --work="$RUN" \
   "$ROOT/tests/Velleto.Util.Tests/bin/Release/net48/Velleto.Util.Tests.dll" \
   "$ROOT/tests/SiteBuilder.Tests/bin/Release/net48/SiteBuilder.Tests.dll" \

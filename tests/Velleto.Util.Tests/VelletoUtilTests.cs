@@ -172,4 +172,26 @@ namespace Velleto.Util.Test
 			StringAssert.Contains("<code>403</code>", XmlClient.SendXmlData(url, xrb.XmlString, "GB2312"));
 		}
 	}
+
+	[TestFixture]
+	public class ExampleTest
+	{
+		[Test]
+		public void TheExampleSavesLoadsChangesQueriesAndDeletes()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "dbmap" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			System.Diagnostics.ProcessStartInfo start = new System.Diagnostics.ProcessStartInfo("mono", Environment.GetEnvironmentVariable("DBMAP_EXAMPLE"));
+			start.WorkingDirectory = dir;
+			start.UseShellExecute = false;
+			start.RedirectStandardOutput = true;
+			System.Diagnostics.Process example = System.Diagnostics.Process.Start(start);
+			string output = example.StandardOutput.ReadToEnd();
+			example.WaitForExit();
+			Directory.Delete(dir, true);
+			Assert.AreEqual(0, example.ExitCode);
+			Assert.AreEqual("saved: Id=1\nloaded: first note, Hits=1\nchanged: Hits=2\nlisted: 1 first note, Hits=2\n"
+				+ "listed: 2 second note, Hits=5\nfound: second note\ndeleted: Id=1, left 1\n", output);
+		}
+	}
 }
