@@ -42,17 +42,20 @@ start() {
     sqlite3 web/App_Data/sitebuilder.db < db/schema.sql
     sqlite3 web/App_Data/sitebuilder.db < db/seed.sql
   fi
+  # stand-ins for the outside servers the site calls (README)
+  nohup mono stubs/StandIns/bin/Release/net48/StandIns.exe biz91 http://127.0.0.1:8091/ "$RUN/biz91.xml" \
+    > "$RUN/biz91.log" 2>&1 & echo $! > "$RUN/biz91.pid"
+  nohup mono stubs/StandIns/bin/Release/net48/StandIns.exe sms 8092 "$RUN/sms-records.txt" sitebuilder:sms-pass:100 \
+    > "$RUN/sms.log" 2>&1 & echo $! > "$RUN/sms.pid"
   sed -e "s#@PORT@#$PORT#g" -e "s#@ROOT@#$ROOT#g" -e "s#@RUN@#$RUN#g" conf/nginx.conf > "$RUN/nginx.conf"
   # the SMS gateway's URL is fixed in Sms.cs: the site reaches its stand-in as its HTTP proxy
   http_proxy=http://127.0.0.1:8092/ no_proxy=localhost,127.0.0.1 \
   MONO_IOMAP=all MONO_MANAGED_WATCHER=disabled nohup fastcgi-mono-server4 /applications=/:"$ROOT/web" /socket=tcp:127.0.0.1:9000 \
     > "$RUN/mono.log" 2>&1 & echo $! > "$RUN/mono.pid"
   nginx -c "$RUN/nginx.conf"
-  # stand-ins for the outside servers the site calls (README)
-  nohup mono stubs/StandIns/bin/Release/net48/StandIns.exe biz91 http://127.0.0.1:8091/ "$RUN/biz91.xml" \
-    > "$RUN/biz91.log" 2>&1 & echo $! > "$RUN/biz91.pid"
-  nohup mono stubs/StandIns/bin/Release/net48/StandIns.exe sms 8092 "$RUN/sms-records.txt" sitebuilder:sms-pass:100 \
-    > "$RUN/sms.log" 2>&1 & echo $! > "$RUN/sms.pid"
+  for port in 8091 8092; do
+    for i in $(seq 50); do (exec 3<>/dev/tcp/127.0.0.1/$port) 2>/dev/null && break; sleep 0.2; done
+  done
   for i in $(seq 150); do
     [ "$(curl -s -o /dev/null -w "%{http_code}" "http://localhost:$PORT/admin/login.aspx")" = 200 ] && break; sleep 1
   done

@@ -45,6 +45,8 @@ namespace StandIns
                 {
                     NetworkStream stream = client.GetStream();
                     string head = ReadHead(stream);
+                    if (head.IndexOf(' ') < 0)
+                        continue; // a connection that sent no request
                     string[] lines = head.Split(new[] { "\r\n" }, StringSplitOptions.None);
                     int length = 0;
                     foreach (string line in lines)
