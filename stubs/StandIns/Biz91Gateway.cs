@@ -10,7 +10,6 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Security.Cryptography;
 using System.Text;
 using System.Web;
 
@@ -86,8 +85,7 @@ namespace StandIns
 
         private static string Md5(string text)
         {
-            byte[] hash = MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(text));
-            return BitConverter.ToString(hash).Replace("-", "");
+            return Program.Md5(text, "utf-8").ToUpper();
         }
 
         private DataRow Host(string host)
