@@ -16,7 +16,7 @@ create table tbl_Skin (SkinID varchar(50) primary key, SkinName varchar(50), Ski
 create table tbl_SinglePage (PageID integer primary key, SiteID integer, PageType integer);
 create table tbl_SinglePage_cn (PageID_1 integer primary key, SiteID_1 integer, Title varchar(100), Content text);
 create table tbl_SinglePage_en (PageID_1 integer primary key, SiteID_1 integer, Title varchar(100), Content text);
-create table tbl_Cert (CertID integer primary key, SiteID integer, CertType integer, Image varchar(255));
+create table tbl_Cert (CertID integer primary key, SiteID integer, CertType integer);
 create table tbl_Cert_cn (CertID_1 integer primary key, SiteID_1 integer, Title varchar(100));
 create table tbl_Cert_en (CertID_1 integer primary key, SiteID_1 integer, Title varchar(100));
 create table tbl_Counter (SiteID integer primary key, Other text);
@@ -24,7 +24,7 @@ create table tbl_Modules (
   ModuleID integer primary key, SiteID integer, ModuleType varchar(50), Title varchar(100), Title_en varchar(100),
   Location varchar(50), ShowUrl varchar(255), ShowOrder integer default 0, ShowTitle integer default 1,
   Border integer default 0, Publish integer default 1, Params text);
-create table tbl_Links (LinkID integer primary key, SiteID integer, LinkType integer default 0, Title varchar(100), Url varchar(255), Logo varchar(255), ShowOrder integer default 0);
+create table tbl_Links (LinkID integer primary key, SiteID integer, LinkType integer default 0, Title varchar(100), Url varchar(255), ShowOrder integer default 0);
 create table tbl_DownClass (ClassID integer primary key, SiteID integer, ParentID integer default 0, ShowOrder integer default 0);
 create table tbl_DownClass_cn (ClassID_1 integer primary key, SiteID_1 integer, ClassName varchar(100));
 create table tbl_DownClass_en (ClassID_1 integer primary key, SiteID_1 integer, ClassName varchar(100));

@@ -18,11 +18,11 @@ insert into tbl_SinglePage_cn values (1, 1, '公司简介', '示例科技成立�
   (3, 1, '企业文化', '诚信 创新'), (4, 1, '组织机构', '总经理 - 各部门'), (5, 1, '人才招聘', '');
 insert into tbl_SinglePage_en values (1, 1, 'About', 'Founded in 2001.'), (2, 1, 'Contact', 'Tel 010-12345678'),
   (3, 1, 'Culture', 'Honesty'), (4, 1, 'Organization', 'Manager - departments'), (5, 1, 'Jobs', '');
-insert into tbl_Cert values (1, 1, 1, 'cert1.jpg');
+insert into tbl_Cert values (1, 1, 1);
 insert into tbl_Cert_cn values (1, 1, '营业执照');
 insert into tbl_Cert_en values (1, 1, 'Business licence');
 insert into tbl_Counter values (1, '<!-- counter of site 1 -->');
-insert into tbl_Links values (1, 1, 0, '合作伙伴甲', 'http://partner-a.example/', '', 1), (2, 1, 1, '合作伙伴乙', 'http://partner-b.example/', 'b.gif', 2);
+insert into tbl_Links values (1, 1, 0, '合作伙伴甲', 'http://partner-a.example/', 1), (2, 1, 1, '合作伙伴乙', 'http://partner-b.example/', 2);
 -- downloads: class 1 with subclass 2, class 3; download 4 is hidden (Status 0)
 insert into tbl_DownClass values (1, 1, 0, 1), (2, 1, 1, 1), (3, 1, 0, 2);
 insert into tbl_DownClass_cn values (1, 1, '软件下载'), (2, 1, '驱动程序'), (3, 1, '文档资料');

@@ -19,7 +19,7 @@ done
 
 # the site, on a fresh database
 rm -rf "$ROOT/web/logs" "$ROOT/web/comdata/1000"
-rm -f "$ROOT/web/App_Data/sitebuilder.db" "$ROOT/.run/site/biz91.xml" "$ROOT/.run/site/sms-records.txt"
+rm -f "$ROOT/web/App_Data/sitebuilder.db"
 "$ROOT/run.sh" start
 export SITE_URL=http://localhost:8080/ SITE_DB=$ROOT/web/App_Data/sitebuilder.db BIZ91_DATA=$ROOT/.run/site/biz91.xml \
   SMS_RECORDS=$ROOT/.run/site/sms-records.txt

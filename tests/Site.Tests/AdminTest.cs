@@ -33,8 +33,8 @@ namespace Site.Tests
         public void SignatureSignInNeedsTheSiteSignature()
         {
             Browser b = new Browser();
-            StringAssert.Contains("数字签名校验失败", b.Post("admin/login.aspx", "UserName", "admin", "HashKey", Browser.Md5("2" + ApiPass)));
-            b.Post("admin/login.aspx", "UserName", "admin", "HashKey", Browser.Md5("1" + ApiPass));
+            StringAssert.Contains("数字签名校验失败", b.Post("admin/login.aspx", "UserName", "admin", "HashKey", Velleto.Common.Cryptography.MD5("2" + ApiPass)));
+            b.Post("admin/login.aspx", "UserName", "admin", "HashKey", Velleto.Common.Cryptography.MD5("1" + ApiPass));
             Assert.AreEqual("/admin/index.aspx", b.Location);
             StringAssert.Contains("欢迎，管理员", b.Get("admin/index.aspx"));
         }

@@ -12,8 +12,7 @@ namespace Site.Tests
         public void TheDemoSiteIsRestoredWithItsFilesAndLogged()
         {
             string web = Path.Combine(Path.GetDirectoryName(Environment.GetEnvironmentVariable("SITE_DB")), "..");
-            Velleto.Db.DbLib db = new Velleto.Db.DbLib("Driver=SQLite3;Database=" + Environment.GetEnvironmentVariable("SITE_DB"), "OdbcDriver");
-            db.Open();
+            Velleto.Db.DbLib db = Browser.SiteDb();
             try
             {
                 db.ExecuteNonQuery("insert into tbl_Site (SiteID, DomainName, ICP) values (1000, 'changed.example', 'changed')");

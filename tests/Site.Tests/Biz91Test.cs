@@ -19,8 +19,7 @@ namespace Site.Tests
 
         private static string SiteLoginSign(string value = null)
         {
-            DbLib db = new DbLib("Driver=SQLite3;Database=" + Environment.GetEnvironmentVariable("SITE_DB"), "OdbcDriver");
-            db.Open();
+            DbLib db = Browser.SiteDb();
             try
             {
                 if (value != null)

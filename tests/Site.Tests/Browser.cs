@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
-using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
@@ -84,10 +83,12 @@ namespace Site.Tests
             }
         }
 
-        public static string Md5(string text)
+        /// <summary>The running site's database, opened.</summary>
+        public static Velleto.Db.DbLib SiteDb()
         {
-            byte[] hash = MD5.Create().ComputeHash(Gb.GetBytes(text));
-            return BitConverter.ToString(hash).Replace("-", "").ToLower();
+            Velleto.Db.DbLib db = new Velleto.Db.DbLib("Driver=SQLite3;Database=" + Environment.GetEnvironmentVariable("SITE_DB"), "OdbcDriver");
+            db.Open();
+            return db;
         }
 
         /// <summary>Runs a public call inside the running site, in a page that lives only for this call.</summary>

@@ -33,7 +33,8 @@ namespace Site.Tests
         [Test]
         public void FootShowsCopyrightCounterAndScripts()
         {
-            string foot = Home().Substring(Home().IndexOf("<div class=\"foot\">", StringComparison.Ordinal));
+            string page = Home();
+            string foot = page.Substring(page.IndexOf("<div class=\"foot\">", StringComparison.Ordinal));
             StringAssert.Contains("示例科技有限公司 | localhost | <a class='copyright' href='http://www.miibeian.gov.cn' Target='_blank'>ICP-000000</a>", foot);
             StringAssert.Contains("Powered by", foot);
             StringAssert.Contains("<!-- Single Web = true -->", foot);
@@ -125,8 +126,7 @@ namespace Site.Tests
         [Test]
         public void ASavedModuleShowsOnThePage()
         {
-            DbLib db = new DbLib("Driver=SQLite3;Database=" + Environment.GetEnvironmentVariable("SITE_DB"), "OdbcDriver");
-            db.Open();
+            DbLib db = Browser.SiteDb();
             try
             {
                 ModuleText module = new ModuleText();

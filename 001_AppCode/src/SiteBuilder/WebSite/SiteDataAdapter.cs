@@ -64,7 +64,7 @@ namespace SiteBuilder.Web
         public List<DataRow> GetDownloadCls(int ParentID)
         {
             DataTable dt = _DbFactory.GetData("select * from tbl_DownClass" + Common.GetLeftByLang("tbl_DownClass", "ClassID", "ClassID_1")
-                + " where SiteID = " + _WebSiteInfo.GetInt("SiteID") + " order by ShowOrder, ClassID");
+                + " where SiteID = " + _WebSiteInfo.GetInt("SiteID"));
             dt.Columns.Add("Depth", typeof(int));
             List<DataRow> list = new List<DataRow>();
             AddSubClass(dt, ParentID, 0, list);
