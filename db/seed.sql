@@ -9,9 +9,8 @@ insert into tbl_SiteAdmin (AdminID, SiteID, UserName, Password, RealName, Perms,
   values (1, 1, 'admin', 'zSntm+KvuOx+wQWorIpb2A==', '管理员', 'SysAdm', 1);
 insert into tbl_SiteAdmin (AdminID, SiteID, UserName, Password, RealName, Perms, Status)
   values (2, 1, 'editor', 'BcgK6bygIgo=', '编辑', 'EditorAdm', 0);
--- Mark: RC2Encrypt("default_1"), a paid skin; RC2Encrypt("free_0"), a free one
+-- Mark: RC2Encrypt("default_1"), a paid skin
 insert into tbl_Skin values ('default', '默认模板', 1, 'ABxx9eymtZ5WOt0KveyWOw==');
-insert into tbl_Skin values ('free', '免费模板', 1, '9WGZ7tc5KaI=');
 -- single pages (PageType: Constants.PageType), certificates (CertType), counter, friend links
 insert into tbl_SinglePage values (1, 1, 6), (2, 1, 7), (3, 1, 8), (4, 1, 9), (5, 1, 13);
 insert into tbl_SinglePage_cn values (1, 1, '公司简介', '示例科技成立于2001年。'), (2, 1, '联系方式', '电话 010-12345678'),

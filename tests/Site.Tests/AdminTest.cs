@@ -27,6 +27,8 @@ namespace Site.Tests
             StringAssert.Contains("用户名或密码错误", b.Post("admin/login.aspx", "UserName", "admin' or '1'='1", "Password", "x"));
             StringAssert.Contains("用户未生效，不能登录", b.Post("admin/login.aspx", "UserName", "editor", "Password", "editor"));
             StringAssert.Contains("top.location='/admin/login.aspx'", b.Get("admin/index.aspx"));
+            b.Get("App_Data/sitebuilder.db");
+            Assert.AreEqual(HttpStatusCode.NotFound, b.Status, "the site's database is not served");
         }
 
         [Test]
