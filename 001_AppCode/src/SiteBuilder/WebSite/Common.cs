@@ -163,13 +163,7 @@ namespace SiteBuilder.Web
         /// </summary>
         public static ParserContext ParseCommonTemplate(ParserContext context)
         {
-            DataReaderEx site = GetSiteInfo();
             context.AddType("Common", typeof(Common));
-            context.AddType("Util", typeof(Util));
-            context.Set("SiteInfo", site);
-            context.Set("SiteID", site.GetInt("SiteID"));
-            context.Set("Lang", GetCurrentLang());
-            context.Set("SkinPath", "/skin/" + GetSkin() + "/");
             return context;
         }
     }
