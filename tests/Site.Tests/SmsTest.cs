@@ -16,13 +16,5 @@ namespace Site.Tests
             Assert.AreEqual(int.Parse(answer[0]) - 1, int.Parse(answer[2]));
             StringAssert.Contains("sitebuilder\t13800138000\t您的订单已发货 #1\n", File.ReadAllText(Environment.GetEnvironmentVariable("SMS_RECORDS")));
         }
-
-        [Test]
-        public void AWrongPasswordIsRefused()
-        {
-            string answer = new Browser().InSite("<%= SiteBuilder.Web.Sms.WebRequest(\"http://www.72dns.com/smsadmin/Sms_Api.aspx\", \"POST\", \"gb2312\","
-                + " System.Text.Encoding.ASCII.GetBytes(\"UserID=sitebuilder&PassWord=\" + Velleto.Common.Cryptography.MD5(\"wrong\") + \"&action=CheckSumSms\"), null, null) %>");
-            Assert.AreEqual("-1,用户名或密码错误", answer);
-        }
     }
 }

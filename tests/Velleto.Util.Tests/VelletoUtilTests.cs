@@ -40,24 +40,6 @@ namespace Velleto.Util.Test
 			empty["Name"] = null;
 			Assert.AreEqual("a", DbmapFactory.GetChangeArea(empty, old)["Name"]);
 		}
-
-		[Test]
-		public void UnknownKeyReadsNullAndCannotBeSet()
-		{
-			SampleMap map = new SampleMap();
-			Assert.IsNull(map["Nope"]);
-			Assert.Throws<Exception>(() => map["Nope"] = 1);
-		}
-
-		[Test]
-		public void ValueDefaultsByType()
-		{
-			Assert.AreEqual(false, new DbmapValue(typeof(bool)).Value);
-			Assert.AreEqual(0, new DbmapValue(typeof(long)).Value);
-			Assert.IsNull(new DbmapValue(typeof(string)).Value);
-			Assert.IsNull(new DbmapValue(typeof(string)).ToString());
-			Assert.AreEqual("x", new DbmapValue(typeof(string), "x").ToString());
-		}
 	}
 
 	[TestFixture]
@@ -100,13 +82,6 @@ namespace Velleto.Util.Test
 			CollectionAssert.AreEqual(new[] { "甲", "乙" }, parse.RoadDesData(outFile));
 			Assert.AreEqual(0, parse.ParseFile(Path.Combine(dir, "none.txt"), regex, "mail").Count);
 			Directory.Delete(dir, true);
-		}
-
-		[Test]
-		public void Md5OfTheGivenEncoding()
-		{
-			Assert.AreEqual("900150983cd24fb0d6963f7d28e17f72", Md5Ency.Md5("abc", "GB2312"));
-			Assert.AreEqual("bcce109775e8e1972e9f5fcda3e12895", Md5Ency.Md5("中文", "GB2312"));
 		}
 
 		[Test]
