@@ -1,8 +1,8 @@
 #!/usr/bin/env bash
 # SiteBuilder: ./run.sh install | build | test
 #   install  Debian packages (only those missing) and the NuGet restore
-#   build    the whole solution (SiteBuilder.slnx)
-#   test     install, build, then run every NUnit test under Mono
+#   build    install, then the whole solution (SiteBuilder.slnx)
+#   test     build, then run every NUnit test under Mono
 #   start    create the database if absent, start the site (nginx + Mono FastCGI) and the stand-ins
 #   stop     stop what start started
 #   example  run the Velleto.Util example (examples/DbmapExample) on a fresh database
@@ -22,11 +22,11 @@ install() {
 }
 
 build() {
+  install
   dotnet build SiteBuilder.slnx -c Release --no-restore -v q -nologo
 }
 
 test() {
-  install
   build
   # the tests' outside servers answer on loopback under their own host names: a private
   # network and mount namespace with its own hosts file, the machine's stays as it is
