@@ -54,13 +54,13 @@ namespace Velleto.Util.Dbmap
 					else if (_type.Equals(typeof(DateTime)))
 						return DateTime.Now;
 					else if (_type.Equals(typeof(long)))
-						return 0;
+						return 0L;
 					else if (_type.Equals(typeof(int)))
 						return 0;
 					else if (_type.Equals(typeof(short)))
-						return 0;
+						return (short)0;
 					else 
-						return 0;
+						return Activator.CreateInstance(_type);
 				}
 				else
 					return objvalue;

@@ -15,6 +15,7 @@ namespace Velleto.Util.Test
 		{
 			Add("Name", new DbmapValue(typeof(string)));
 			Add("Count", new DbmapValue(typeof(int)));
+			Add("Total", new DbmapValue(typeof(long)));
 		}
 	}
 
@@ -29,6 +30,7 @@ namespace Velleto.Util.Test
 			SampleMap copy = (SampleMap)DbmapFactory.CloneDbmap(old);
 			Assert.AreEqual("a", copy["Name"]);
 			Assert.AreEqual(0, copy["Count"]);
+			Assert.AreEqual(0L, (long)copy["Total"], "a long field with no value reads as a long 0");
 			Assert.AreEqual(0, DbmapFactory.GetChangeArea(old, copy).Count);
 
 			copy["Count"] = 5;
