@@ -105,8 +105,7 @@ namespace StandIns
             if (action != "SendSms")
                 return "-2,未知的操作";
             string[] mobiles = ((form.GetValues("mobile") ?? new[] { "" })[0]).Split(',');
-            // the client encodes the message twice (gb2312)
-            string message = HttpUtility.UrlDecode((form.GetValues("message") ?? new[] { "" })[0], Gb);
+            string message = (form.GetValues("message") ?? new[] { "" })[0];
             if (message == "" || mobiles[0] == "")
                 return "-3,号码或内容为空";
             if (balances[user] < mobiles.Length)

@@ -36,14 +36,16 @@ namespace SiteBuilder.Tests
             ht["Name"] = "O'Neil 中文";
             ht["Num"] = 3;
             ht["Made"] = null;
+            ht["ID"] = "exp:1+1";
             db.Insert("t", ht);
             DataReaderEx row = new DataReaderEx(db.GetData("select * from t"));
             Assert.AreEqual("O'Neil 中文", row.GetString("Name"));
             Assert.AreEqual(3, row.GetInt("Num"));
+            Assert.AreEqual(2, row.GetInt("ID"), "an exp: value is written as an expression");
             Assert.AreEqual(new DateTime(1970, 1, 1), row.GetDateTime("Made"));
 
             ht = new Hashtable();
-            ht["Num"] = 4;
+            ht["Num"] = "exp:Num+1";
             ht["Name"] = "it''s";
             Assert.AreEqual(1, db.Update("t", ht, "ID = " + row.GetInt("ID")));
             row = new DataReaderEx(db.GetData("select * from t"));

@@ -115,6 +115,7 @@ namespace SiteBuilder.Tests
             Assert.IsTrue(Validate.IsMatch("ab", "^a"));
             Assert.IsTrue(Validate.IsSafeSql("select Title from t"));
             Assert.IsFalse(Validate.IsSafeSql("x;DROP table t"));
+            Assert.IsFalse(Validate.IsSafeSql("delete\r\nfrom t"));
         }
 
         [Test]
@@ -159,6 +160,13 @@ namespace SiteBuilder.Tests
             Assert.AreEqual("A", File.ReadAllText(Path.Combine(root, "out", "site", "a.txt")));
             Assert.AreEqual("B", File.ReadAllText(Path.Combine(root, "out", "site", "sub", "b.txt")));
             Assert.IsFalse(ZipClass.Zip(Path.Combine(root, "none"), Path.Combine(root, "none.zip"), 6, ""));
+            using (var zip = new ICSharpCode.SharpZipLib.Zip.ZipOutputStream(File.Create(Path.Combine(root, "files.zip"))))
+            {
+                zip.PutNextEntry(new ICSharpCode.SharpZipLib.Zip.ZipEntry("sub/c.txt"));
+                zip.WriteByte((byte)'C');
+            }
+            UnZipClass.UnZip(Path.Combine(root, "files.zip"), Path.Combine(root, "files"), "");
+            Assert.AreEqual("C", File.ReadAllText(Path.Combine(root, "files", "sub", "c.txt")), "a file without its folder's own entry");
             Directory.Delete(root, true);
         }
 
@@ -175,6 +183,7 @@ namespace SiteBuilder.Tests
             Assert.AreEqual("a&lt;b&gt;c&nbsp;d", Util.TransHtml("a<b>c d"));
             Assert.AreEqual(5, Util.GetRandomString(5).Length);
             Assert.AreEqual("中文", Util.TransEncoding("gb2312", "utf-8", "中文"));
+            Assert.AreEqual("moderntowns\xa9", Util.NoHTML("<p>modern towns</p>&copy;"));
         }
 
         [Test]
@@ -190,7 +199,7 @@ namespace SiteBuilder.Tests
             Assert.AreEqual("配置\n", Util.ReadFile(Path.Combine(root, "all", "web.config")).Replace("\r", ""));
             Assert.IsTrue(File.Exists(Path.Combine(root, "all", "skin", "s1", "top.html")));
             Assert.IsFalse(File.Exists(Path.Combine(root, "all", "note.bak")));
-            Util.DeleteDirFiles(root + "\\all", ".html");
+            Util.DeleteDirFiles(root + "\\all", "*.html");
             Assert.IsFalse(File.Exists(Path.Combine(root, "all", "skin", "s1", "top.html")));
             Util.DeleteFolder(root);
             Assert.IsFalse(Directory.Exists(root));
@@ -207,7 +216,7 @@ namespace SiteBuilder.Tests
             StringAssert.DoesNotContain("page=21'>21<", list);
             StringAssert.Contains("page=21'>-&gt;", list);
             list = pager.GetWapPageList("l.aspx", "page", 10, 25, 10, "a=1")[0];
-            StringAssert.StartsWith("<a href='l.aspx?page=1&nbsp;a=1'>1</a>", list);
+            StringAssert.StartsWith("<a href='l.aspx?page=1&amp;a=1'>1</a>", list);
             StringAssert.Contains("<b>10</b>", list);
             list = pager.GetWapPageList("l.aspx", "page", 10, 25, 25, "")[0];
             StringAssert.Contains("page=21'>21<", list);

@@ -94,7 +94,7 @@ namespace Velleto.Db
 				if (key == "__VIEWSTATE") continue;
 				if (key != PageVarName && key != null)
 				{
-					Parameters += key + "=" + HttpUtility.UrlEncode(req.QueryString[key] ,enc) + "&";
+					Parameters += HttpUtility.UrlEncode(key, enc) + "=" + HttpUtility.UrlEncode(req.QueryString[key] ,enc) + "&";
 				}
 			}
 
@@ -103,7 +103,7 @@ namespace Velleto.Db
 				if (key == "__VIEWSTATE") continue;
 				if (key != PageVarName && key != null)
 				{
-					Parameters += key + "=" + HttpUtility.UrlEncode(req.Form[key], enc) + "&";
+					Parameters += HttpUtility.UrlEncode(key, enc) + "=" + HttpUtility.UrlEncode(req.Form[key], enc) + "&";
 				}
 			}
 			Parameters = Parameters.Replace("&&", "&");
@@ -156,7 +156,7 @@ namespace Velleto.Db
             {
                 Parameters = "&" + Parameters;
             }
-            Parameters = Parameters.Replace("&", "&nbsp;");
+            Parameters = Parameters.Replace("&", "&amp;");
             //添加头部“<-”
             if (MinNum > PageNum)
             {

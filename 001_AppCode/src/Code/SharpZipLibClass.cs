@@ -252,6 +252,7 @@ namespace SharpZipLib
                                 continue;
                             }
 
+                            Directory.CreateDirectory(Path.GetDirectoryName(fileName));
                             streamWriter = File.Create(fileName);
 
                             int size = 2048;

@@ -103,7 +103,7 @@ namespace SiteBuilder.Web
 
 		public static bool IsSafeSql(string sql)
 		{
-			sql=sql.ToLower();
+			sql=Regex.Replace(sql.ToLower(), @"\s", " ");
 
 			string sN="delete ,truncate ,update ,exec ,drop ,sp_,xp_,insert ,create ";
            

@@ -160,7 +160,7 @@ namespace Velleto.Common
                 if (fileSrc.ToLower().EndsWith("thumbs.db")) continue;
                 foreach (string fileExt in fileExts)
                 {
-                    if (fileSrc.ToLower().EndsWith(fileExt.ToLower().Trim()))
+                    if (fileSrc.ToLower().EndsWith(fileExt.ToLower().Trim().TrimStart('*')))
                     {
                         File.Delete(fileSrc);
                     }
@@ -198,7 +198,7 @@ namespace Velleto.Common
                 bool flag = true; //是否符合扩展名
                 foreach (string fileExt in fileExts)
                 {
-                    if (fileSrc.ToLower().EndsWith(fileExt.ToLower().Trim()))
+                    if (fileSrc.ToLower().EndsWith(fileExt.ToLower().Trim().TrimStart('*')))
                     {
                         flag = false;
                         break;
@@ -391,7 +391,7 @@ namespace Velleto.Common
             if (data != null)
             {
                 byte[] ResponseBytes = MyWebClient.UploadData(Url, method, data);
-                string strResult = Encoding.GetEncoding("utf-8").GetString(ResponseBytes);
+                string strResult = Encoding.GetEncoding(TargetUrlEncoding).GetString(ResponseBytes);
 
                 return strResult;
             }
@@ -457,7 +457,7 @@ namespace Velleto.Common
 
                 //删除HTML
                 Htmlstring = Regex.Replace(Htmlstring, @"\s", "", RegexOptions.IgnoreCase);
-                Htmlstring = Regex.Replace(Htmlstring, @"([rn])[s]+", "", RegexOptions.IgnoreCase);
+                Htmlstring = Regex.Replace(Htmlstring, @"([\r\n])[\s]+", "", RegexOptions.IgnoreCase);
                 Htmlstring = Regex.Replace(Htmlstring, "-->", "", RegexOptions.IgnoreCase);
                 Htmlstring = Regex.Replace(Htmlstring, "<!--.*", "", RegexOptions.IgnoreCase);
                 Htmlstring = Regex.Replace(Htmlstring, @"&(quot|#34);", "", RegexOptions.IgnoreCase);
@@ -465,11 +465,11 @@ namespace Velleto.Common
                 Htmlstring = Regex.Replace(Htmlstring, @"&(lt|#60);", "<", RegexOptions.IgnoreCase);
                 Htmlstring = Regex.Replace(Htmlstring, @"&(gt|#62);", ">", RegexOptions.IgnoreCase);
                 Htmlstring = Regex.Replace(Htmlstring, @"&(nbsp|#160);", "", RegexOptions.IgnoreCase);
-                Htmlstring = Regex.Replace(Htmlstring, @"&(iexcl|#161);", "xa1", RegexOptions.IgnoreCase);
-                Htmlstring = Regex.Replace(Htmlstring, @"&(cent|#162);", "xa2", RegexOptions.IgnoreCase);
-                Htmlstring = Regex.Replace(Htmlstring, @"&(pound|#163);", "xa3", RegexOptions.IgnoreCase);
-                Htmlstring = Regex.Replace(Htmlstring, @"&(copy|#169);", "xa9", RegexOptions.IgnoreCase);
-                Htmlstring = Regex.Replace(Htmlstring, @"&#(d+);", "", RegexOptions.IgnoreCase);
+                Htmlstring = Regex.Replace(Htmlstring, @"&(iexcl|#161);", "\xa1", RegexOptions.IgnoreCase);
+                Htmlstring = Regex.Replace(Htmlstring, @"&(cent|#162);", "\xa2", RegexOptions.IgnoreCase);
+                Htmlstring = Regex.Replace(Htmlstring, @"&(pound|#163);", "\xa3", RegexOptions.IgnoreCase);
+                Htmlstring = Regex.Replace(Htmlstring, @"&(copy|#169);", "\xa9", RegexOptions.IgnoreCase);
+                Htmlstring = Regex.Replace(Htmlstring, @"&#(\d+);", "", RegexOptions.IgnoreCase);
                 Htmlstring = Regex.Replace(Htmlstring, @"<(.[^>]*)>", "", RegexOptions.IgnoreCase);
 
                 Htmlstring = Regex.Replace(Htmlstring, @"xp_cmdshell", "", RegexOptions.IgnoreCase);
@@ -485,7 +485,7 @@ namespace Velleto.Common
                 Htmlstring = Htmlstring.Replace("/", "");
                 Htmlstring = Htmlstring.Replace(";", "；");
                 Htmlstring = Htmlstring.Replace("*/", "");
-                Htmlstring = Htmlstring.Replace("rn", "");
+                Htmlstring = Htmlstring.Replace("\r\n", "");
                 return Htmlstring;
             }
             else

@@ -27,7 +27,7 @@ namespace SiteBuilder.Web
             string UserId = gsi.GetString("SmsUserID").Trim();                   //短信网关账户
             string password = Velleto.Common.Cryptography.MD5(gsi.GetString("SmsPassword").Trim());
             Hashtable ht = new Hashtable();                             //哈希表构造Http请求的数据
-            ht["message"] = HttpUtility.UrlEncode(content, System.Text.Encoding.GetEncoding("gb2312"));
+            ht["message"] = content;
             ht["mobile"] = mobile;                                  //接收号码多个号码用半角逗号隔开
             string data = "";
             foreach (DictionaryEntry item in ht)

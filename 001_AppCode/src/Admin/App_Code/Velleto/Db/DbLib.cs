@@ -276,7 +276,7 @@ namespace Velleto.Db
                     {
                         //是表达式
 
-                        Values += "" + Value + ",";
+                        Values += "" + _VALUE.Substring(4) + ",";
         
                     }
                     else
@@ -329,7 +329,7 @@ namespace Velleto.Db
                     if (_VALUE.StartsWith("exp:"))
                     {
                         //是表达式
-                        Values +=  _leftDelimiter + Name + _rightDelimiter + "=" + _VALUE + ",";
+                        Values +=  _leftDelimiter + Name + _rightDelimiter + "=" + _VALUE.Substring(4) + ",";
                         
                     }
                     else
