@@ -48,7 +48,7 @@ namespace Site.Tests
             b.Get("admin/login.aspx?Action=Logout");
             Assert.AreEqual("/admin/", b.Location);
             StringAssert.Contains("top.location='/admin/login.aspx'", b.Get("admin/"));
-            StringAssert.Contains("没有权限", b.Get("admin/login.aspx?msg=" + System.Web.HttpUtility.UrlEncode("没有权限", Browser.Gb)));
+            StringAssert.Contains("没有权限 &lt; 管理员", b.Get("admin/login.aspx?msg=" + System.Web.HttpUtility.UrlEncode("没有权限 < 管理员", Browser.Gb)));
         }
 
         [Test]

@@ -11,7 +11,7 @@ namespace Site.Tests
         private static Browser Registered()
         {
             Browser b = new Browser().SignIn();
-            StringAssert.Contains("alert(\"提交成功！\")", b.Post("admin/seo/CorpBase.aspx", "tbCompany", "示例科技", "slMetier", "1",
+            StringAssert.Contains("alert(\"提交成功！\")", b.Post("admin/seo/CorpBase.aspx", "tbCompany", "示例科技&贸易", "slMetier", "1",
                 "tbContact", "张三", "SmtpMail", "a@site.example", "tbTel", "010-1", "tbFax", "", "tbAddress", "北京",
                 "About", "简介", "tbKeyword", "示例", "tbPostCode", "100000"));
             return b;
@@ -38,6 +38,7 @@ namespace Site.Tests
             Browser b = Registered();
             string sign = SiteLoginSign();
             Assert.AreEqual(32, sign.Length, "the first registration stores the LoginSign the gateway issued");
+            StringAssert.Contains("<Company>示例科技&amp;贸易</Company>", File.ReadAllText(Environment.GetEnvironmentVariable("BIZ91_DATA")));
             StringAssert.Contains("value='" + sign + "'", b.Get("admin/seo/Login.aspx"));
 
             string page = b.Post("admin/seo/offer.aspx", "mType", "1", "mTimeOut", "30", "fClass", "10", "sClass", "11", "mTitle", "钢材 供应!", "mContent", "优质钢材");

@@ -40,6 +40,19 @@ namespace Site.Tests
             StringAssert.Contains("<!-- Single Web = true -->", foot);
             StringAssert.Contains("<!-- counter of site 1 -->", foot);
             StringAssert.DoesNotContain("modules.js", foot);
+
+            DbLib db = Browser.SiteDb();
+            try
+            {
+                db.ExecuteNonQuery("update tbl_Site set WebCallID = 9 where SiteID = 1");
+                foot = new Browser().InSite("<% Request.Cookies.Add(new HttpCookie(\"WebUserID\", \"O'Neil\")); %><%= new SiteBuilder.Web.PageFoot().GetHtml() %>");
+                StringAssert.Contains("&UserID=O%27Neil'></script>", foot);
+            }
+            finally
+            {
+                db.ExecuteNonQuery("update tbl_Site set WebCallID = 0 where SiteID = 1");
+                db.Close();
+            }
         }
 
         [Test]
@@ -64,6 +77,9 @@ namespace Site.Tests
             StringAssert.Contains("href=\"/skin/default/skinsrc/style.css\"", page);
             StringAssert.Contains("电话: 010-12345678", page);
             StringAssert.DoesNotContain("{#", page);
+            page = new Browser().InSite("<% Response.Filter = new SiteBuilder.Web.ResponseFilter(Response.Filter, new System.Collections.Hashtable());"
+                + " for (int i = 0; i < 5000; i++) Response.Write(\"<p>中文{#Company#}</p>\"); %>");
+            Assert.AreEqual(5000, System.Text.RegularExpressions.Regex.Matches(page, "<p>中文示例科技有限公司</p>").Count, "a page written in several parts");
         }
 
         [Test]
@@ -84,6 +100,8 @@ namespace Site.Tests
             StringAssert.DoesNotContain("旧版程序", downs);
             StringAssert.DoesNotContain("使用手册", downs);
             StringAssert.Contains("<b>2</b> 条/<b>1</b> 页", downs);
+            StringAssert.Contains(".aspx?page=2&it%27s=1'>2</a>", new Browser().InSite("<%= new Velleto.Db.Pager(10, 10, 1, 25, \"page\").GetPageList()[0] %>", "it's", "1"),
+                "the pager carries the request's parameters");
             StringAssert.Contains("http://partner-b.example/", page);
             StringAssert.Contains("暂未设置地图标注", page);
             StringAssert.Contains("alt=\"新品二\"", page);

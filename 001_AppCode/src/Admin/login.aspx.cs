@@ -87,7 +87,7 @@ namespace SiteBuilder.Aspx
 
             if (Request["msg"] != null)
             {
-                lMessage.Text = Request["msg"];
+                lMessage.Text = System.Web.HttpUtility.HtmlEncode(Request["msg"]);
             }
         }
 

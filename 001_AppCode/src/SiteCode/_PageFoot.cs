@@ -115,7 +115,7 @@ namespace SiteBuilder.Web
                 string check = Cryptography.MD5(_siteInfo.GetInt("WebCallID") + "WEBCALL_KEY_PLACEHOLDER");
 
                 strHtml += "<script language='javascript' src='http://chat.51kehu.com/init/Init.aspx?SiteID=" + _siteInfo.GetInt("WebCallID")
-                    + "&Left=MAX&Top=150&Style=" + _siteInfo.GetString("WebCallColor") + "&NoCheckDomainHash=" + check + "&UserID=" + (Request.Cookies["WebUserID"] != null ? Request.Cookies["WebUserID"].Value : "") + "'></script>";
+                    + "&Left=MAX&Top=150&Style=" + _siteInfo.GetString("WebCallColor") + "&NoCheckDomainHash=" + check + "&UserID=" + (Request.Cookies["WebUserID"] != null ? HttpUtility.UrlEncode(Request.Cookies["WebUserID"].Value) : "") + "'></script>";
             }
 
             if (Common.SingleWeb)
@@ -129,7 +129,9 @@ namespace SiteBuilder.Web
 
 
             //取计数器
-            string other = Convert.ToString(Common.GetDbLib().ExecuteScalar("select Other from tbl_Counter where SiteID = " + _siteInfo.GetString("SiteID")));
+            DbLib counterLib = Common.GetDbLib();
+            string other = Convert.ToString(counterLib.ExecuteScalar("select Other from tbl_Counter where SiteID = " + _siteInfo.GetString("SiteID")));
+            counterLib.Close();
             if (!string.IsNullOrEmpty(other))
             {
                 strHtml += other;

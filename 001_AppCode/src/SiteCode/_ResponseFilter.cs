@@ -34,6 +34,11 @@ namespace SiteBuilder.Web
         /// </summary>
         Hashtable _hashTableVariable;
 
+        /// <summary>
+        /// 上次写入留下未处理的数据（最后一个 '>' 之后的部分）
+        /// </summary>
+        MemoryStream m_Rest = new MemoryStream();
+
         public ResponseFilter(Stream InputStream, Hashtable NameValueCollection)
 		{
             HttpSessionState Session = HttpContext.Current.Session;
@@ -95,6 +100,8 @@ namespace SiteBuilder.Web
 
 		public override void Flush()
 		{
+            //写空数据时处理留下的全部数据
+            Write(new byte[0], 0, 0);
 			m_Stream.Flush();
 		}
 
@@ -128,7 +135,14 @@ namespace SiteBuilder.Web
 		{
             string pattern = @"\{#\s*([^#\}]+)#\}";
 
-            string strHtml = _encoding.GetString(buffer, offset, count);
+            //接上上次留下的数据，只处理到最后一个 '>'，以免截断双字节字符和变量，其余留到下次
+            m_Rest.Write(buffer, offset, count);
+            buffer = m_Rest.ToArray();
+            count = count == 0 ? buffer.Length : Array.LastIndexOf(buffer, (byte)'>') + 1;
+            m_Rest = new MemoryStream();
+            m_Rest.Write(buffer, count, buffer.Length - count);
+
+            string strHtml = _encoding.GetString(buffer, 0, count);
 
             Regex regExp = new Regex(pattern);
 
@@ -150,7 +164,7 @@ namespace SiteBuilder.Web
             strHtml = strHtml.Replace("skinsrc", "/skin/" + Common.GetSkin() + "/skinsrc");
 
             byte[] data = _encoding.GetBytes(strHtml); 
-            m_Stream.Write(data, 0, data.Length);			
+            if (data.Length > 0) m_Stream.Write(data, 0, data.Length);			
 		}
 	}
 }

@@ -99,7 +99,7 @@ namespace SEOClass
             param.Add("host", HttpContext.Current.Request.Url.Host);//域名
             foreach (KeyValuePair<string, string> kp in param)
             {
-                pString = pString + kp.Key + "=" + kp.Value + "&";
+                pString = pString + kp.Key + "=" + System.Web.HttpUtility.UrlEncode(kp.Value) + "&";
             }
             pString = pString + "Sign=" + System.Web.Security.FormsAuthentication.HashPasswordForStoringInConfigFile(pString.Remove(pString.LastIndexOf("&"), 1) + Common.GetSiteInfo().GetString("LoginSign"), "MD5");
 
