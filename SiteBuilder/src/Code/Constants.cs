@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Web;
-using System.Runtime.CompilerServices;
 
 namespace SiteBuilder.Core
 {
     public class Constants
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         static Constants()
         {
             DicPageType[1] = "网站首页";

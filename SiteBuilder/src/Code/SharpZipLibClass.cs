@@ -3,13 +3,11 @@ using System.Web;
 using System.IO;
 using ICSharpCode.SharpZipLib.Zip;
 using ICSharpCode.SharpZipLib.Checksum;
-using System.Runtime.CompilerServices;
 
 namespace SharpZipLib
 {
     public class ZipClass
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool Zip(string FileToZip, string ZipedFile, int CompressLevel, string Password)
         {
             if (Directory.Exists(FileToZip))
@@ -24,7 +22,6 @@ namespace SharpZipLib
             return false;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static bool ZipFolder(string FolderToZip, string ZipedFile, int CompressLevel, string Password)
         {
             if (!Directory.Exists(FolderToZip))
@@ -42,7 +39,6 @@ namespace SharpZipLib
         }
 
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static bool ZipFileDictory(string FolderToZip, ZipOutputStream s, string ParentFolderName)
         {
             bool res = true;
@@ -131,7 +127,6 @@ namespace SharpZipLib
             return res;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static bool ZipFile(string FileToZip, string ZipedFile, int CompressLevel, string Password)
         {
             if (!File.Exists(FileToZip))
@@ -198,7 +193,6 @@ namespace SharpZipLib
 
     public class UnZipClass
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static void UnZip(string FileToUpZip, string UnZipFolder, string Password)
         {
             if (!File.Exists(FileToUpZip))
@@ -210,7 +204,6 @@ namespace SharpZipLib
             UnZip(streamUnZip, UnZipFolder, Password);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static void UnZip(Stream stream, string ZipedFolder, string Password)
         {
             if (!Directory.Exists(ZipedFolder))

@@ -6,8 +6,6 @@ namespace SiteBuilder.Web
 {
     public class AutoRestore
     {
-       [System.Runtime.CompilerServices.MethodImpl(
-       System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void DoRestore()
         {
             DoUpdateData();
@@ -15,8 +13,6 @@ namespace SiteBuilder.Web
             SaveNote(" \t自动执行恢复数据成功");
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(
-       System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void DoUpdateData()
         {
 
@@ -45,8 +41,6 @@ namespace SiteBuilder.Web
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(
-       System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void DoCopyFolder()
         {
             string currentPath = AppDomain.CurrentDomain.BaseDirectory;
@@ -73,8 +67,6 @@ namespace SiteBuilder.Web
         /// <summary>
         /// 保存日志
         /// </summary>
-       [System.Runtime.CompilerServices.MethodImpl(
-       System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void SaveNote(string content)
         {
             try

@@ -13,8 +13,6 @@ namespace SEOClass
         /// <summary>
         ///删除供应信息
         /// </summary>
-       [System.Runtime.CompilerServices.MethodImpl(
-       System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public string Delete()
         {
             string result = string.Empty;
@@ -77,7 +75,6 @@ namespace SEOClass
         /// <summary>
         /// 注册会员
         /// </summary>
-       [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public string Register()
         {
             string result = string.Empty;
@@ -157,7 +154,6 @@ namespace SEOClass
         ///SynNews
         /// </summary>
         /// <param name="nid">新闻ID</param>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public string SynNews(int nid)
         {
             string title = System.Text.RegularExpressions.Regex.Replace(HttpContext.Current.Request["tbTitle"], @"[^\w]", "");
@@ -231,7 +227,6 @@ namespace SEOClass
         /// SynProduct
         /// </summary>
         /// <param name="pid">企业产品ID</param>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public string SynProduct(int pid)
         {
             string pname = System.Text.RegularExpressions.Regex.Replace(HttpContext.Current.Request["tbName"], @"[^\w]", "");
