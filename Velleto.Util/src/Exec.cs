@@ -28,8 +28,7 @@ namespace Velleto.Util
 				process.StartInfo.FileName = CommandFileName;
 				process.StartInfo.Arguments = Arguments;
 				process.Start();
-				string output = process.StandardOutput.ReadToEnd();
-				return output;
+				return process.StandardOutput.ReadToEnd();
 			}
 			catch ( System.Exception er )
 			{

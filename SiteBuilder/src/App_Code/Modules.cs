@@ -45,11 +45,11 @@ namespace SiteBuilder.Modules
 
     public abstract class ModuleAbstract
     {
-        private Hashtable _Modules;
+        private Hashtable _ModuleInfo;
 
         protected ModuleAbstract()
         {
-            this._Modules = new Hashtable();
+            this._ModuleInfo = new Hashtable();
         }
 
         public string GetParamsXml()
@@ -85,9 +85,9 @@ namespace SiteBuilder.Modules
                         this.ModuleInfo["Param_" + xn.Name] = xn.InnerText;
                     }
                 }
-                catch (Exception E)
+                catch (Exception ex)
                 {
-                    throw new Exception("加载模块 " + modleInfo["ModuleID"] + " 出错：" + E.ToString());
+                    throw new Exception("加载模块 " + modleInfo["ModuleID"] + " 出错：" + ex.ToString());
                 }
             }
         }
@@ -137,9 +137,9 @@ namespace SiteBuilder.Modules
                 }
                 return act.Render(act.Parse(tplstring), context);
             }
-            catch (Exception FF)
+            catch (Exception ex)
             {
-                return ("<font color='red'><b>Render Module Error:</b> " + FF.ToString() + "<hr>" + tplstring + "</font>");
+                return ("<font color='red'><b>Render Module Error:</b> " + ex.ToString() + "<hr>" + tplstring + "</font>");
             }
         }
 
@@ -215,11 +215,11 @@ namespace SiteBuilder.Modules
         {
             get
             {
-                return this._Modules["Location"] + "";
+                return this._ModuleInfo["Location"] + "";
             }
             set
             {
-                this._Modules["Location"] = value;
+                this._ModuleInfo["Location"] = value;
             }
         }
 
@@ -239,7 +239,7 @@ namespace SiteBuilder.Modules
         {
             get
             {
-                return this._Modules;
+                return this._ModuleInfo;
             }
         }
 
@@ -259,11 +259,11 @@ namespace SiteBuilder.Modules
         {
             get
             {
-                return (this._Modules["ShowUrl"] + "");
+                return (this._ModuleInfo["ShowUrl"] + "");
             }
             set
             {
-                this._Modules["ShowUrl"] = value;
+                this._ModuleInfo["ShowUrl"] = value;
             }
         }
 
@@ -299,7 +299,7 @@ namespace SiteBuilder.Modules
             }
             set
             {
-                this._Modules["SiteID"] = value;
+                this._ModuleInfo["SiteID"] = value;
             }
         }
 

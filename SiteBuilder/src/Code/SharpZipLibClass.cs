@@ -32,14 +32,14 @@ namespace SharpZipLib
             ZipOutputStream ZipStream = new ZipOutputStream(File.Create(ZipedFile));
             ZipStream.SetLevel(CompressLevel);
             ZipStream.Password = Password;
-            bool res = ZipFileDictory(FolderToZip, ZipStream, "");
+            bool res = ZipFolderEntries(FolderToZip, ZipStream, "");
             ZipStream.Finish();
             ZipStream.Close();
             return res;
         }
 
 
-        private static bool ZipFileDictory(string FolderToZip, ZipOutputStream s, string ParentFolderName)
+        private static bool ZipFolderEntries(string FolderToZip, ZipOutputStream s, string ParentFolderName)
         {
             bool res = true;
             string[] folders, filenames;
@@ -118,7 +118,7 @@ namespace SharpZipLib
             folders = Directory.GetDirectories(FolderToZip);
             foreach (string folder in folders)
             {
-                if (!ZipFileDictory(folder, s,
+                if (!ZipFolderEntries(folder, s,
                                     Path.Combine(ParentFolderName, Path.GetFileName(FolderToZip))))
                 {
                     return false;

@@ -49,15 +49,15 @@ namespace SEOClass
                     && !string.IsNullOrEmpty(Request["mTitle"]) && !string.IsNullOrEmpty(Request["mContent"]))
                 {
                     string param = "";
-                    string tt = Regex.Replace(Request["mTitle"], @"[^\w]", "");
-                    string tc = Convert.ToBase64String(Encoding.UTF8.GetBytes(Request["mContent"]));
+                    string title = Regex.Replace(Request["mTitle"], @"[^\w]", "");
+                    string content = Convert.ToBase64String(Encoding.UTF8.GetBytes(Request["mContent"]));
                     SortedDictionary<string, string> data = new SortedDictionary<string, string>();
                     data.Add("mType", Request["mType"]);
                     data.Add("mTimeOut", Request["mTimeOut"]);
                     data.Add("fClass", Request["fClass"]);
                     data.Add("sClass", Request["sClass"]);
-                    data.Add("mTitle", tt);
-                    data.Add("mContent", HttpUtility.UrlEncode(tc));
+                    data.Add("mTitle", title);
+                    data.Add("mContent", HttpUtility.UrlEncode(content));
                     data.Add("host", Request.Url.Host);
                     if (!string.IsNullOrEmpty(Request["oid"]))
                     {
@@ -118,12 +118,12 @@ namespace SEOClass
                     ServerURL += string.Format("?getOffer=1&oid={0}&mid={1}&host={2}", Request["oid"], Request["mid"], Request.Url.Host);
                     try
                     {
-                        XmlDocument dx = new XmlDocument();
-                        dx.XmlResolver = null;
-                        dx.Load(ServerURL);
-                        if("datatable".Equals(dx.DocumentElement.LocalName,StringComparison.OrdinalIgnoreCase))
+                        XmlDocument doc = new XmlDocument();
+                        doc.XmlResolver = null;
+                        doc.Load(ServerURL);
+                        if("datatable".Equals(doc.DocumentElement.LocalName,StringComparison.OrdinalIgnoreCase))
                         {
-                            foreach(XmlNode xn in dx.DocumentElement.SelectSingleNode("//DataTable/TBody").ChildNodes)
+                            foreach(XmlNode xn in doc.DocumentElement.SelectSingleNode("//DataTable/TBody").ChildNodes)
                             {
                                 offer = new OfferInfo();
                                 int o = 0;

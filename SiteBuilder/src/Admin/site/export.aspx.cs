@@ -167,24 +167,24 @@ namespace SiteBuilder.Aspx
             ReCreDB(CreFile2, fSNProd);
 
             //删除导出文件
-            var v = Directory.GetFileSystemEntries(ExportDir, @"w" + SiteID + "_*.zip");
-            foreach (var i in v)
+            var zips = Directory.GetFileSystemEntries(ExportDir, @"w" + SiteID + "_*.zip");
+            foreach (var zip in zips)
             {
-                File.Delete(i);
+                File.Delete(zip);
             }
 
-            v = Directory.GetFileSystemEntries(Server.MapPath("../../export/"), @"w" + SiteID + "_*.zip");
-            foreach (var i in v)
+            zips = Directory.GetFileSystemEntries(Server.MapPath("../../export/"), @"w" + SiteID + "_*.zip");
+            foreach (var zip in zips)
             {
-                File.Delete(i);
+                File.Delete(zip);
             }
             //压缩文件
-            var DeleteZip = ExportDir + "w" + SiteID + "_" + Util.GetRandomString(5) + ".zip";
-            ZipClass.Zip(ExportFile, DeleteZip, 6, "");
+            var ExportZip = ExportDir + "w" + SiteID + "_" + Util.GetRandomString(5) + ".zip";
+            ZipClass.Zip(ExportFile, ExportZip, 6, "");
             //删除发布目录
             Util.DeleteFolder(ExportFile);
             //生成文件供下载使用
-            lbResult.Text += "数据导出成功，<a href='../../export/" + new FileInfo(DeleteZip).Name + "' target='_blank'>下载数据</a>";
+            lbResult.Text += "数据导出成功，<a href='../../export/" + new FileInfo(ExportZip).Name + "' target='_blank'>下载数据</a>";
         }
 
         private void ReCreDB(string filename, string fSNProd)
@@ -306,8 +306,7 @@ namespace SiteBuilder.Aspx
 
         private void CopyTable(string query, string connstring, DbLib rec)
         {
-            var tablelist = query;
-            foreach (var str1 in tablelist.Split(','))
+            foreach (var tableName in query.Split(','))
             {
                 var sql =
                     "SELECT " +
@@ -344,12 +343,11 @@ namespace SiteBuilder.Aspx
                     "on " +
                     "    d.id=f.id and f.smallid=0 " +
                     "where " +
-                    "    d.name='" + str1 + "'  " +
+                    "    d.name='" + tableName + "'  " +
                     "order by " +
                     "    a.id,a.colorder";
                 var table = dblib.GetData(sql);
-                var CreateSql = "";
-                CreateSql = "create table " + str1 + "(";
+                var CreateSql = "create table " + tableName + "(";
                 for (var i = 0; i < table.Rows.Count; i++)
                 {
                     CreateSql = CreateSql + "[" + table.Rows[i][0] + "] ";
@@ -412,13 +410,13 @@ namespace SiteBuilder.Aspx
                     throw new Exception(ex.Message);
                 }
                 var createindexsql = "create  index  ";
-                var sqlindex = "sp_helpindex  '" + str1 + "'";
+                var sqlindex = "sp_helpindex  '" + tableName + "'";
                 var tableindex = dblib.GetData(sqlindex);
                 if (tableindex.Rows.Count > 0)
                 {
                     for (var i = 0; i < tableindex.Rows.Count; i++)
                     {
-                        createindexsql = createindexsql + tableindex.Rows[i][0] + "  on   " + str1 + "(" +
+                        createindexsql = createindexsql + tableindex.Rows[i][0] + "  on   " + tableName + "(" +
                                          tableindex.Rows[i][2] + ")";
                         try
                         {

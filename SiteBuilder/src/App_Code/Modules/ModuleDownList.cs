@@ -126,7 +126,7 @@ namespace SiteBuilder.Modules
 				object o = dataAdapter.DbFactory.ExecuteScalar("select count(1) from tbl_Down " + Common.GetLeftByLang("tbl_Down","DownID","DownID_1")
 						 + " where " + wherestr);
 				int recordcount = Convert.ToInt32(o);
-				int pagecount = (int)Math.Ceiling((double)recordcount / (double)pagesize);
+				int pagecount = (int)Math.Ceiling((double)recordcount / pagesize);
 				Pager pg = new Pager();
 				string[] pager = pg.GetPageList("DownList-" + this.Param_ClassID + ".aspx", "PageNo", 10, pagecount, pageno, "");
 				string pagerinfo = string.Format("<b>{0}</b> " + Common.lg("Article") + "/<b>{1}</b> " + Common.lg("page"), recordcount, pagecount);

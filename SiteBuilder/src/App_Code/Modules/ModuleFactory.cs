@@ -123,33 +123,32 @@ namespace SiteBuilder.Modules
                 return ModuleLocation.Unknow;
             }
         }
-        private static string Format(string v) {
-            if (v.EndsWith("#")) {
-                v = v.Substring(0, v.Length - 1);
+        private static string GetPageName(string url) {
+            if (url.EndsWith("#")) {
+                url = url.Substring(0, url.Length - 1);
             }
-            string w = "";
-            if (v.EndsWith("/")) {
-                w = "index.aspx";
+            string page = "";
+            if (url.EndsWith("/")) {
+                page = "index.aspx";
             } else {
-                w = (v.IndexOf("/") > -1) ? v.Substring(v.LastIndexOf("/") + 1) : v;
-}
-            w = w.ToLower();
-            w = Format11(w);
-            string q = w;
-            return q;
+                page = (url.IndexOf("/") > -1) ? url.Substring(url.LastIndexOf("/") + 1) : url;
+            }
+            page = page.ToLower();
+            page = RemoveIgnoredParams(page);
+            return page;
         }
-        private static string Format11(string v) {
-            v = Regex.Replace(v, "(skin=[0-9a-z]+&?)|(#[0-9a-z]*$)|(moduledebug=[0-9a-z]+&?)|(lang=[0-9a-z]+&?)|(initsiteid=[0-9a-z]+&?)", "", RegexOptions.IgnoreCase);
-            if (v.EndsWith("?")) {
-                v = v.Substring(0, v.Length - 1);
+        private static string RemoveIgnoredParams(string url) {
+            url = Regex.Replace(url, "(skin=[0-9a-z]+&?)|(#[0-9a-z]*$)|(moduledebug=[0-9a-z]+&?)|(lang=[0-9a-z]+&?)|(initsiteid=[0-9a-z]+&?)", "", RegexOptions.IgnoreCase);
+            if (url.EndsWith("?")) {
+                url = url.Substring(0, url.Length - 1);
             }
-            if (v.EndsWith("&")) {
-                v = v.Substring(0, v.Length - 1);
+            if (url.EndsWith("&")) {
+                url = url.Substring(0, url.Length - 1);
             }
-            if (v.EndsWith("&amp;")) {
-                v = v.Substring(0, v.Length - 5);
+            if (url.EndsWith("&amp;")) {
+                url = url.Substring(0, url.Length - 5);
             }
-            return v;
+            return url;
         }
         /// <summary>
         /// 模块加载条件验证方法,验证当前模块是否应该显示到当前页
@@ -160,12 +159,12 @@ namespace SiteBuilder.Modules
             
             HttpRequest req = HttpContext.Current.Request;
 
-            string uri = Format(req.RawUrl);
-            string uri2 = Format(req.Url.AbsoluteUri);
+            string uri = GetPageName(req.RawUrl);
+            string uri2 = GetPageName(req.Url.AbsoluteUri);
             if (req["ModuleDebug"] == "1") {
                 HttpContext.Current.Response.Write("CanShow() " + HttpUtility.HtmlEncode(uri2) + "<br>");
             } 
-            string uri3 = Format(req["loadpage"] + "");
+            string uri3 = GetPageName(req["loadpage"] + "");
             if (module.ShowUrl == "ALL")//模块显示到所有页
             {
                 return true;
@@ -218,7 +217,7 @@ namespace SiteBuilder.Modules
                 uri = (url.IndexOf("/") > -1) ? url.Substring(url.LastIndexOf("/") + 1) : url;
             }
             uri = uri.ToLower();
-            uri = Format11(uri);
+            uri = RemoveIgnoredParams(uri);
             if (showtype == "ALL")
             {
                 return "ALL";

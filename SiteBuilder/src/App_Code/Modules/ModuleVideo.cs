@@ -136,9 +136,7 @@ namespace SiteBuilder.Modules
             pageContext.Set<string>("VideoStr", VideoStr);
 
 
-            string result = RenderAct(pageContext, tpldata);
-
-            return result;
+            return RenderAct(pageContext, tpldata);
         }
     }
 }

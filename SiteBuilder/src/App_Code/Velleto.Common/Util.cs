@@ -105,8 +105,7 @@ namespace Velleto.Common
         /// <returns></returns>
         public static string ReadFile(string path)
         {
-            string retstr= ReadFile(path, "gb2312");
-            return retstr;
+            return ReadFile(path, "gb2312");
         }
 
         /// <summary>
@@ -255,8 +254,7 @@ namespace Velleto.Common
 
         public static string Mid(string input, string str1, string str2)
         {
-            string result = Mid(input, str1, str2, false);
-            return result;
+            return Mid(input, str1, str2, false);
         }
 
 
@@ -391,9 +389,7 @@ namespace Velleto.Common
             if (data != null)
             {
                 byte[] ResponseBytes = MyWebClient.UploadData(Url, method, data);
-                string strResult = Encoding.GetEncoding(TargetUrlEncoding).GetString(ResponseBytes);
-
-                return strResult;
+                return Encoding.GetEncoding(TargetUrlEncoding).GetString(ResponseBytes);
             }
             else
             {
@@ -555,8 +551,7 @@ namespace Velleto.Common
             cmdProcess.StartInfo.FileName = CommandFileName;	//启动程序的命令 如cmd.exe
             cmdProcess.StartInfo.Arguments = Arguments;	//启动程序的参数  如/c 目录
             cmdProcess.Start();
-            string returnValue = cmdProcess.StandardOutput.ReadToEnd() + cmdProcess.StandardError.ReadToEnd();
-            return returnValue;
+            return cmdProcess.StandardOutput.ReadToEnd() + cmdProcess.StandardError.ReadToEnd();
         }
 
         public static void CreateFolder(string FolderPath, bool OverWrite)

@@ -22,8 +22,7 @@ namespace SiteBuilder.Modules
         {
             get
             {
-                string s = ModuleInfo["Param_Src"] + "";
-                return s;
+                return ModuleInfo["Param_Src"] + "";
             }
             set
             {
@@ -37,8 +36,7 @@ namespace SiteBuilder.Modules
         {
             get
             {
-                string s = ModuleInfo["Param_Url"] + "";
-                return s;
+                return ModuleInfo["Param_Url"] + "";
             }
             set
             {
@@ -52,8 +50,7 @@ namespace SiteBuilder.Modules
         {
             get
             {
-                string s = ModuleInfo["Param_UrlTarget"] + "";
-                return s;
+                return ModuleInfo["Param_UrlTarget"] + "";
             }
             set
             {
@@ -67,8 +64,7 @@ namespace SiteBuilder.Modules
         {
             get
             {
-                string s = ModuleInfo["Param_ExpandAttr"] + "";
-                return s;
+                return ModuleInfo["Param_ExpandAttr"] + "";
             }
             set
             {
@@ -183,8 +179,7 @@ namespace SiteBuilder.Modules
             ctx.Set<string>("DefaultBanner", defaultBannerCode);
             ctx.Set<string>("ImageStr", flash);
             ctx.Set<string>("Param_ExpandAttr", Param_ExpandAttr);
-            string txt = RenderAct(ctx, tpldata.Trim());
-            return txt;
+            return RenderAct(ctx, tpldata.Trim());
         }
 
     }

@@ -123,8 +123,7 @@ namespace SiteBuilder.Modules
             ctx.Set("Param_RepeatNum", this.Param_RepeatNum);
             ctx.Set("Param_ShowMoreLink", this.Param_ShowMoreLink);
             ctx.Set("MoreLinkUrl", "Link.aspx");
-            string txt = RenderAct(ctx, tpldata);
-            return txt;
+            return RenderAct(ctx, tpldata);
 
         }
 

@@ -19,8 +19,7 @@ namespace SiteBuilder.Modules
         {
             get
             {
-                string s = ModuleInfo["Param_LocalID"] + "";
-                return s;
+                return ModuleInfo["Param_LocalID"] + "";
             }
             set
             {
@@ -83,13 +82,13 @@ namespace SiteBuilder.Modules
 
         public string GetMapFrame()
         {
-            string flashStr = Common.lg("mark");
+            string mapFrame = Common.lg("mark");
 
             if (Param_LocalID != "")
             {
-                flashStr = "<iframe width='" + Param_Width + "' height='" + Param_Height + "' scrolling='no' border='0' frameborder='0' src='http://searchbox.mapbar.com/publish/template/template1010/index.jsp?CID=rendarel&tid=tid1010&nid=" + Param_LocalID + "&width=" + Param_Width + "&height=" + Param_Height + "&control=2&infopoi=1&infoname=1&zoom=10&showSearchDiv=1'></iframe>";
+                mapFrame = "<iframe width='" + Param_Width + "' height='" + Param_Height + "' scrolling='no' border='0' frameborder='0' src='http://searchbox.mapbar.com/publish/template/template1010/index.jsp?CID=rendarel&tid=tid1010&nid=" + Param_LocalID + "&width=" + Param_Width + "&height=" + Param_Height + "&control=2&infopoi=1&infoname=1&zoom=10&showSearchDiv=1'></iframe>";
             }
-            return flashStr;
+            return mapFrame;
         }
         /// <summary>
         /// 渲染方法，将模板与数据融合起来
@@ -102,8 +101,7 @@ namespace SiteBuilder.Modules
             ParserContext ctx = SetPublicTplVars(dataAdapter);
             ctx.AddType("Common", typeof(Common));
             ctx.Set<string>("MapStr", GetMapFrame());
-            string txt = RenderAct(ctx, tpldata);
-            return txt;
+            return RenderAct(ctx, tpldata);
         }
     }
 }

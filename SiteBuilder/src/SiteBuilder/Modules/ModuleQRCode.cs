@@ -10,8 +10,7 @@ namespace SiteBuilder.Modules
         {
             get
             {
-                string str = base.ModuleInfo["Param_ImagePath"].ToString();
-                return str;
+                return base.ModuleInfo["Param_ImagePath"].ToString();
             }
             set
             {
@@ -23,8 +22,7 @@ namespace SiteBuilder.Modules
         {
             get
             {
-                string str = base.ModuleInfo["Param_Text"] + "";
-                return str;
+                return base.ModuleInfo["Param_Text"] + "";
             }
             set
             {
@@ -36,8 +34,7 @@ namespace SiteBuilder.Modules
         {
             get
             {
-                string str = base.ModuleInfo["Param_Text_en"] + "";
-                return str;
+                return base.ModuleInfo["Param_Text_en"] + "";
             }
             set
             {
@@ -49,8 +46,7 @@ namespace SiteBuilder.Modules
         {
             get
             {
-                string str = base.ModuleInfo["Param_Url"].ToString();
-                return str;
+                return base.ModuleInfo["Param_Url"].ToString();
             }
             set
             {
@@ -75,20 +71,18 @@ namespace SiteBuilder.Modules
         public override string Render(string tpldata, SiteDataAdapter dataAdapter)
         {
             var parserContext = this.SetPublicTplVars(dataAdapter);
-            string str = this.RenderAct(parserContext, this.Param_Text);
-            string re = this.RenderAct(parserContext, this.Param_Text_en);
-            var lang = Common.GetCurrentLang();
-            if (lang == "en")
+            string text = this.RenderAct(parserContext, this.Param_Text);
+            string textEn = this.RenderAct(parserContext, this.Param_Text_en);
+            if (Common.GetCurrentLang() == "en")
             {
-                parserContext.Set<string>("Param_Text", re);
+                parserContext.Set<string>("Param_Text", textEn);
             }
             else
             {
-                parserContext.Set<string>("Param_Text", str);
+                parserContext.Set<string>("Param_Text", text);
             }
             parserContext.Set<string>("ImagePath", string.Format("<img src=\"{0}\"/>", this.Param_ImagePath));
-            string str1 = this.RenderAct(parserContext, tpldata);
-            return str1;
+            return this.RenderAct(parserContext, tpldata);
         }
     }
 }

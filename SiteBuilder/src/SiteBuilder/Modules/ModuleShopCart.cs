@@ -29,8 +29,7 @@ namespace SiteBuilder.Modules
             var orderText = "<a href='ProductOrder.aspx' target='_blank'>" + Common.lg("cartin") + "<b>{0}</b> " + Common.lg("product") + "，" + Common.lg("ordermount") + "<b>{1}</b> " + Common.lg("yuan") + "</a>";
             orderText = string.Format(orderText, ShopCart.GetCartProduct().Rows.Count, ShopCart.CalMoney());
             parserContext.Set<string>("OrderText", orderText);
-            string str = this.RenderAct(parserContext, tpldata);
-            return str;
+            return this.RenderAct(parserContext, tpldata);
         }
     }
 }

@@ -15,8 +15,7 @@ namespace SiteBuilder.Modules
         {
             get
             {
-                int num = Convert.ToInt32("0" + this.ModuleInfo["Param_AutoPlayTime"]);
-                return num;
+                return Convert.ToInt32("0" + this.ModuleInfo["Param_AutoPlayTime"]);
             }
             set
             {
@@ -28,8 +27,7 @@ namespace SiteBuilder.Modules
         {
             get
             {
-                string param_BtnSetMargin = this.ModuleInfo["Param_BtnSetMargin"] + "";
-                return param_BtnSetMargin;
+                return this.ModuleInfo["Param_BtnSetMargin"] + "";
             }
             set
             {
@@ -41,8 +39,7 @@ namespace SiteBuilder.Modules
         {
             get
             {
-                string param_ChangImageMode = this.ModuleInfo["Param_ChangImageMode"] + "";
-                return param_ChangImageMode;
+                return this.ModuleInfo["Param_ChangImageMode"] + "";
             }
             set
             {
@@ -54,8 +51,7 @@ namespace SiteBuilder.Modules
         {
             get
             {
-                int num = Convert.ToInt32("0" + this.ModuleInfo["Param_Height"]);
-                return num;
+                return Convert.ToInt32("0" + this.ModuleInfo["Param_Height"]);
             }
             set
             {
@@ -67,8 +63,7 @@ namespace SiteBuilder.Modules
         {
             get
             {
-                string param_IsShowBtn = this.ModuleInfo["Param_IsShowBtn"] + "";
-                return param_IsShowBtn;
+                return this.ModuleInfo["Param_IsShowBtn"] + "";
             }
             set
             {
@@ -80,8 +75,7 @@ namespace SiteBuilder.Modules
         {
             get
             {
-                string param_IsShowTitle = this.ModuleInfo["Param_IsShowTitle"] + "";
-                return param_IsShowTitle;
+                return this.ModuleInfo["Param_IsShowTitle"] + "";
             }
             set
             {
@@ -93,8 +87,7 @@ namespace SiteBuilder.Modules
         {
             get
             {
-                int num = Convert.ToInt32("0" + this.ModuleInfo["Param_RoundCorner"]);
-                return num;
+                return Convert.ToInt32("0" + this.ModuleInfo["Param_RoundCorner"]);
             }
             set
             {
@@ -106,8 +99,7 @@ namespace SiteBuilder.Modules
         {
             get
             {
-                string param_ScaleMode = this.ModuleInfo["Param_ScaleMode"] + "";
-                return param_ScaleMode;
+                return this.ModuleInfo["Param_ScaleMode"] + "";
             }
             set
             {
@@ -119,8 +111,7 @@ namespace SiteBuilder.Modules
         {
             get
             {
-                string param_Slides = this.ModuleInfo["Param_Slides"] + "";
-                return param_Slides;
+                return this.ModuleInfo["Param_Slides"] + "";
             }
             set
             {
@@ -132,8 +123,7 @@ namespace SiteBuilder.Modules
         {
             get
             {
-                string param_Transform = this.ModuleInfo["Param_Transform"] + "";
-                return param_Transform;
+                return this.ModuleInfo["Param_Transform"] + "";
             }
             set
             {
@@ -145,8 +135,7 @@ namespace SiteBuilder.Modules
         {
             get
             {
-                int num = Convert.ToInt32("0" + this.ModuleInfo["Param_Width"]);
-                return num;
+                return Convert.ToInt32("0" + this.ModuleInfo["Param_Width"]);
             }
             set
             {
@@ -158,8 +147,7 @@ namespace SiteBuilder.Modules
         {
             get
             {
-                string param_WindowOpen = this.ModuleInfo["Param_WindowOpen"] + "";
-                return param_WindowOpen;
+                return this.ModuleInfo["Param_WindowOpen"] + "";
             }
             set
             {
@@ -211,16 +199,15 @@ namespace SiteBuilder.Modules
             s += "<isShowAbout>true</isShowAbout>";
             s = s + "<titleFont>" + Common.lg("Microsoft") + "</titleFont>";
             s += "</config></data>";
-            var str = s;
-            return str;
+            return s;
         }
 
         public override string Render(string tpldata, SiteDataAdapter dataAdapter)
         {
             var parserContext = this.SetPublicTplVars(dataAdapter);
             parserContext.AddType("Common", typeof(Common));
-            string str = "<?xml version=\"1.0\" encoding=\"utf-8\"?><root>" + this.Param_Slides + "</root>";
-            var bytes = Encoding.UTF8.GetBytes(str);
+            string xml = "<?xml version=\"1.0\" encoding=\"utf-8\"?><root>" + this.Param_Slides + "</root>";
+            var bytes = Encoding.UTF8.GetBytes(xml);
             var memoryStream = new MemoryStream(bytes);
             var xmlDocument = new XmlDocument();
             xmlDocument.XmlResolver = null;
@@ -250,8 +237,7 @@ namespace SiteBuilder.Modules
             }
             stringBuilder.Append("</ul></div></div>");
             parserContext.Set<string>("Slides", stringBuilder.ToString());
-            string str1 = this.RenderAct(parserContext, tpldata);
-            return str1;
+            return this.RenderAct(parserContext, tpldata);
         }
     }
 }

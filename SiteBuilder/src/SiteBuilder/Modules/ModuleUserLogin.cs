@@ -13,8 +13,7 @@ namespace SiteBuilder.Modules
         {
             get
             {
-                int num = Convert.ToInt32("0" + this.ModuleInfo["Param_ShowMode"]);
-                return num;
+                return Convert.ToInt32("0" + this.ModuleInfo["Param_ShowMode"]);
             }
             set
             {
@@ -45,8 +44,7 @@ namespace SiteBuilder.Modules
             parserContext.Set<string>("WebUserName", httpContext.Session["WebUserName"] + "");
             parserContext.Set<int>("Param_ShowMode", this.Param_ShowMode);
             parserContext.Set<string>("CssFloat", (this.Param_ShowMode > 0) ? "left" : "");
-            string str = this.RenderAct(parserContext, tpldata);
-            return str;
+            return this.RenderAct(parserContext, tpldata);
         }
     }
 }

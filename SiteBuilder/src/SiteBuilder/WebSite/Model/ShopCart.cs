@@ -123,8 +123,7 @@ namespace SiteBuilder.Web
             DataSet ds = new DataSet();
             ds.Tables.Add(dt.Copy());
 
-            string s = ds.GetXml();
-            return s;
+            return ds.GetXml();
 
         }
         #endregion

@@ -17,15 +17,15 @@ namespace SiteBuilder.Web
     public class Sms
     {
 
-        static Velleto.Db.DataReaderEx gsi = Common.GetSiteInfo();
+        static Velleto.Db.DataReaderEx siteInfo = Common.GetSiteInfo();
 
 
         #region 发送信息
         public static string SendMessage(string mobile, string content)
         {
             string apiURL = "http://www.72dns.com/smsadmin/Sms_Api.aspx";            //72DNS短信网关地址
-            string UserId = gsi.GetString("SmsUserID").Trim();                   //短信网关账户
-            string password = Velleto.Common.Cryptography.MD5(gsi.GetString("SmsPassword").Trim());
+            string UserId = siteInfo.GetString("SmsUserID").Trim();                   //短信网关账户
+            string password = Velleto.Common.Cryptography.MD5(siteInfo.GetString("SmsPassword").Trim());
             Hashtable ht = new Hashtable();                             //哈希表构造Http请求的数据
             ht["message"] = content;
             ht["mobile"] = mobile;                                  //接收号码多个号码用半角逗号隔开
@@ -71,8 +71,8 @@ namespace SiteBuilder.Web
         {
 
             string apiURL = "http://www.72dns.com/smsadmin/Sms_Api.aspx";           //72DNS短信网关地址
-            string UserId = gsi.GetString("SmsUserID").Trim();                   //短信网关账户
-            string password = Velleto.Common.Cryptography.MD5(gsi.GetString("SmsPassword").Trim());
+            string UserId = siteInfo.GetString("SmsUserID").Trim();                   //短信网关账户
+            string password = Velleto.Common.Cryptography.MD5(siteInfo.GetString("SmsPassword").Trim());
             string readline = "";
             string ret = "";
             string postdata = "UserID=" + UserId

@@ -21,8 +21,6 @@ namespace Velleto.Db
         }
         public DataReaderEx(DataTable dataTable)
         {
-            _RowIndex = -1;
-            _DataRows = null;
             _DataRows = new DataRow[dataTable.Rows.Count];
             for (int x = 0; x < dataTable.Rows.Count; x++)
             {
@@ -31,15 +29,11 @@ namespace Velleto.Db
         }
         public DataReaderEx(DataRow dr)
         {
-            _RowIndex = -1;
-            _DataRows = null;
             _DataRows = new DataRow[1];
             _DataRows[0] = dr;
         }
         public DataReaderEx(DataRow[] drs)
         {
-            _RowIndex = -1;
-            _DataRows = null;
             _DataRows = drs;
         }
         public bool MoveNext()

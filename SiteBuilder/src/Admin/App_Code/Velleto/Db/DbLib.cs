@@ -36,12 +36,6 @@ namespace Velleto.Db
         /// <param name="DbDriver">数据库驱动程序，值为：OleDbDriver、SqlClientDriver、OdbcDriver</param>
         public DbLib(string ConnectionString, string DbDriver)
         {
-            _debug = "";
-
-            _leftDelimiter = "";//左分隔符 在面对oracle时是没有这个的
-            _rightDelimiter = "";
-            _dbConn = null;
-            _dbTransaction = null;
             object Connection = null;
             if (DbDriver == "OleDbDriver")
             {
@@ -180,8 +174,7 @@ namespace Velleto.Db
         public object ExecuteScalar(string sql)
         {
             IDbCommand cmd = GetDbCommand(sql);
-            object ret = cmd.ExecuteScalar();
-            return ret;
+            return cmd.ExecuteScalar();
         }
         /// <summary>
         /// 在数据库上获得一个datareader
@@ -191,13 +184,11 @@ namespace Velleto.Db
         public IDataReader ExecuteReader(string sql)
         {
             IDbCommand cmd = GetDbCommand(sql);
-            IDataReader dr = cmd.ExecuteReader();
-            return dr;
+            return cmd.ExecuteReader();
         }
         public DataTable GetData(string sql)
         {
-            DataTable dt=GetData(sql, 0, -1);
-            return dt;
+            return GetData(sql, 0, -1);
         }
         /// <summary>
         /// 把单引号替换为合法的两个单引号，另外还处理两个单引号多余的情况
@@ -308,8 +299,7 @@ namespace Velleto.Db
             }
             string sql = "INSERT INTO " + TableName + "(" + Names + ") VALUES(" + Values + ")";
             _debug = sql;
-            int ret = ExecuteNonQuery(sql);
-            return ret;
+            return ExecuteNonQuery(sql);
         }
         public int Update(string TableName, Hashtable NameValueCollections, string wheres)
         {
@@ -364,8 +354,7 @@ namespace Velleto.Db
                 sql += " WHERE " + wheres;
             }
             _debug = sql;
-            int ret = ExecuteNonQuery(sql);
-            return ret;
+            return ExecuteNonQuery(sql);
         }
         public string BytesToString(byte[] b)
         {
@@ -374,8 +363,7 @@ namespace Velleto.Db
             {
                 Buffer.AppendFormat("{0:X2}", b[x]);
             }
-            string ret = "0x" + Buffer.ToString();
-            return ret;
+            return "0x" + Buffer.ToString();
         }
     }
 }
