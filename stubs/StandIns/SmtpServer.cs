@@ -45,6 +45,7 @@ namespace StandIns
         private void Serve(TcpClient client)
         {
             using (client)
+            try
             {
                 NetworkStream stream = client.GetStream();
                 StreamReader reader = new StreamReader(stream, Encoding.ASCII);
@@ -127,6 +128,10 @@ namespace StandIns
                     else
                         writer.WriteLine("502 Command not implemented");
                 }
+            }
+            catch (IOException)
+            {
+                // the client reset the connection: it ends this connection only, Run serves the next
             }
         }
     }
