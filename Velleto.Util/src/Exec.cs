@@ -22,13 +22,14 @@ namespace Velleto.Util
 		{
 			try
 			{
-				Process process = new Process();
+				using Process process = new Process();
 				process.StartInfo.UseShellExecute = false;
 				process.StartInfo.RedirectStandardOutput = true;
 				process.StartInfo.FileName = CommandFileName;
 				process.StartInfo.Arguments = Arguments;
 				process.Start();
-				return process.StandardOutput.ReadToEnd();
+				using System.IO.StreamReader output = process.StandardOutput;
+				return output.ReadToEnd();
 			}
 			catch ( System.Exception er )
 			{
@@ -49,13 +50,20 @@ namespace Velleto.Util
 			try 
 			{
 				p.Start();  //使用Process执行Dos命令。
+				p.BeginErrorReadLine();  //错误输出另行读取，以免其缓冲区写满后命令停住
 				p.StandardInput.WriteLine(argm);
 				p.StandardInput.WriteLine("exit");
 				string str = p.StandardOutput.ReadToEnd();
+				p.StandardInput.Close();
+				p.StandardOutput.Close();
 				p.Close();
 				return (str);
 			}
-			catch { return null;  } 
+			catch ( System.Exception er )
+			{
+				error = er.Message;
+				return null;
+			}
 		}
 	}
 

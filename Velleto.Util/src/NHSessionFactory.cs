@@ -24,11 +24,15 @@ namespace Velleto.Util
 			factory=config.BuildSessionFactory();
 		}
 
+		private static readonly object instanceLock = new object();
 		public static NHSessionFactory  getInstance()
 		{
-			if(instance==null)
-				instance=new NHSessionFactory();
-			return instance;
+			lock (instanceLock)
+			{
+				if(instance==null)
+					instance=new NHSessionFactory();
+				return instance;
+			}
 		}
 		public ISession getSession()
 		{

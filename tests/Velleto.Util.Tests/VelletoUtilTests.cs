@@ -86,13 +86,40 @@ namespace Velleto.Util.Test
 			Directory.Delete(dir, true);
 		}
 
-		[Test]
+		[Test, Timeout(30000)]
 		public void ExecRunsACommandAndKeepsTheError()
 		{
 			Exec exec = new Exec();
 			Assert.AreEqual("hello\n", exec.Execute("echo", "hello"));
+			int open = Directory.GetFiles("/proc/self/fd").Length;
+			for (int i = 0; i < 20; i++)
+				exec.Execute("echo", "hello");
+			Assert.Less(Directory.GetFiles("/proc/self/fd").Length, open + 10, "each run releases its pipes");
 			Assert.IsNull(exec.Execute("no-such-command-here", ""));
 			Assert.IsNotEmpty(exec.ErrMessage);
+
+			exec = new Exec();
+			Assert.IsNull(exec.Execute("echo hello"), "no cmd.exe here");
+			Assert.IsNotEmpty(exec.ErrMessage);
+			// a shell under the name cmd.exe: the command runs from its input, as in cmd.exe
+			string dir = Path.Combine(Path.GetTempPath(), "cmd" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			System.Diagnostics.Process.Start("ln", "-s /bin/sh " + Path.Combine(dir, "cmd.exe")).WaitForExit();
+			string path = Environment.GetEnvironmentVariable("PATH");
+			Environment.SetEnvironmentVariable("PATH", dir + ":" + path);
+			try
+			{
+				StringAssert.EndsWith("done\n", exec.Execute("head -c 200000 /dev/zero >&2; echo done"), "a command that writes much to its error output");
+				open = Directory.GetFiles("/proc/self/fd").Length;
+				for (int i = 0; i < 20; i++)
+					exec.Execute("echo hello");
+				Assert.Less(Directory.GetFiles("/proc/self/fd").Length, open + 10, "each run through cmd.exe releases its pipes");
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("PATH", path);
+				Directory.Delete(dir, true);
+			}
 		}
 	}
 
