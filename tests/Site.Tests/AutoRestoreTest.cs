@@ -38,6 +38,20 @@ namespace Site.Tests
             string log = File.ReadAllText(Path.Combine(web, "logs", "RestoreLogs", DateTime.Now.ToString("yyyy-MM-dd") + ".txt"), Encoding.GetEncoding("gb2312"));
             StringAssert.Contains("\t自动执行恢复数据成功", log);
             StringAssert.DoesNotContain("错误", log);
+
+            string config = Path.Combine(web, "ReStoreDemoData", "AutowebDemo.config");
+            File.Move(config, config + ".away");
+            try
+            {
+                new Browser().InSite("<% SiteBuilder.Web.AutoRestore.DoRestore(); %>");
+            }
+            finally
+            {
+                File.Move(config + ".away", config);
+            }
+            log = File.ReadAllText(Path.Combine(web, "logs", "RestoreLogs", DateTime.Now.ToString("yyyy-MM-dd") + ".txt"), Encoding.GetEncoding("gb2312"));
+            StringAssert.Contains("执行恢复数据时发生错误", log);
+            Assert.AreEqual(log.IndexOf("成功", StringComparison.Ordinal), log.LastIndexOf("成功", StringComparison.Ordinal), "a failed restore is not logged as done");
         }
     }
 }

@@ -100,12 +100,18 @@ namespace Site.Tests
             StringAssert.DoesNotContain("旧版程序", downs);
             StringAssert.DoesNotContain("使用手册", downs);
             StringAssert.Contains("<b>2</b> 条/<b>1</b> 页", downs);
+            StringAssert.Contains("网卡驱动", Between(Home("?PageNo=abc"), "<div class=\"module downlist\">", "</div>"), "a page number that is no number gives page one");
+            StringAssert.Contains("<b>2</b> 条/<b>1</b> 页", Home("?PageNo=300000000"), "a page far past the last");
             StringAssert.Contains(".aspx?page=2&it%27s=1'>2</a>", new Browser().InSite("<%= new Velleto.Db.Pager(10, 10, 1, 25, \"page\").GetPageList()[0] %>", "it's", "1"),
                 "the pager carries the request's parameters");
             StringAssert.Contains("http://partner-b.example/", page);
             StringAssert.Contains("暂未设置地图标注", page);
             StringAssert.Contains("alt=\"新品二\"", page);
             StringAssert.Contains("file=/comdata/1/intro.flv", page);
+            page = new Browser().InSite("<%= new SiteBuilder.Modules.ModuleVideo { Param_Src = \"/comdata/1/intro.rm\" }.GetPlayerHtml() %>"
+                + "<%= new SiteBuilder.Modules.ModuleImage { Param_Src = \"comdata/1/banner.SWF\" }.Render(\"$[ImageStr]\", new SiteBuilder.Web.SiteDataAdapter(null)) %>");
+            StringAssert.Contains("<embed SRC='/comdata/1/intro.rm'", page);
+            StringAssert.Contains("<object classid='clsid:D27CDB6E-AE6D-11cf-96B8-444553540000' width='760' height='120'>", page, "a Flash file whose name is in capitals");
         }
 
         [Test]

@@ -110,6 +110,7 @@ namespace SiteBuilder.Tests
             Assert.IsFalse(Validate.IsLetter("ab1"));
             Assert.IsTrue(Validate.IsEmail("a.b@c.example"));
             Assert.IsFalse(Validate.IsEmail("a.b@"));
+            Assert.IsFalse(Validate.IsEmail("mail a.b@c.example now"));
             Assert.IsTrue(Validate.IsMobile("13800138000"));
             Assert.IsFalse(Validate.IsMobile("1380013800"));
             Assert.IsTrue(Validate.IsMatch("ab", "^a"));
@@ -167,6 +168,9 @@ namespace SiteBuilder.Tests
             }
             UnZipClass.UnZip(Path.Combine(root, "files.zip"), Path.Combine(root, "files"), "");
             Assert.AreEqual("C", File.ReadAllText(Path.Combine(root, "files", "sub", "c.txt")), "a file without its folder's own entry");
+            MemoryStream broken = new MemoryStream(System.Text.Encoding.ASCII.GetBytes("PK\x03\x04 not a zip"));
+            Assert.Catch(() => UnZipClass.UnZip(broken, Path.Combine(root, "broken"), ""));
+            Assert.IsFalse(broken.CanRead, "a broken archive's stream is closed");
             Directory.Delete(root, true);
         }
 
@@ -184,6 +188,13 @@ namespace SiteBuilder.Tests
             Assert.AreEqual(5, Util.GetRandomString(5).Length);
             Assert.AreEqual("中文", Util.TransEncoding("gb2312", "utf-8", "中文"));
             Assert.AreEqual("moderntowns\xa9", Util.NoHTML("<p>modern towns</p>&copy;"));
+        }
+
+        [Test]
+        public void SocketRequestPostsWithoutData()
+        {
+            Uri site = new Uri(Environment.GetEnvironmentVariable("SITE_URL") ?? "http://localhost:8080/");
+            StringAssert.StartsWith("HTTP/1.1 200", Util.SocketHttpRequest(site.Host, site.Port, "/admin/login.aspx", "POST", null));
         }
 
         [Test]

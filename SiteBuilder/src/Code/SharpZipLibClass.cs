@@ -29,7 +29,7 @@ namespace SharpZipLib
                 return false;
             }
 
-            ZipOutputStream ZipStream = new ZipOutputStream(File.Create(ZipedFile));
+            using ZipOutputStream ZipStream = new ZipOutputStream(File.Create(ZipedFile));
             ZipStream.SetLevel(CompressLevel);
             ZipStream.Password = Password;
             bool res = ZipFolderEntries(FolderToZip, ZipStream, "");
@@ -275,10 +275,12 @@ namespace SharpZipLib
             {
                 if (stream != null)
                 {
+                    stream.Close();
                     stream = null;
                 }
                 if (streamWriter != null)
                 {
+                    streamWriter.Close();
                     streamWriter = null;
                 }
                 if (theEntry != null)
@@ -287,6 +289,7 @@ namespace SharpZipLib
                 }
                 if (s != null)
                 {
+                    s.Close();
                     s = null;
                 }
             }

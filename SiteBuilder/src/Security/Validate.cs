@@ -54,7 +54,7 @@ namespace SiteBuilder.Web
 		public static bool IsEmail(object o)
 		{
 			string s=o.ToString();
-			Regex reg = new Regex("\\w+([-+.]\\w+)*@\\w+([-.]\\w+)*\\.\\w+([-.]\\w+)*");
+			Regex reg = new Regex("^\\w+([-+.]\\w+)*@\\w+([-.]\\w+)*\\.\\w+([-.]\\w+)*$");
 			return reg.IsMatch(s);
 		}
 		

@@ -106,7 +106,7 @@ namespace SEOClass
                         }
                         catch (Exception ex)
                         {
-                            Message = "<script type=\"text/javascript\">alert(\"" + ex.Message + "\");" + "document.location = \"CorpBase.aspx\";</script>";
+                            Message = "<script type=\"text/javascript\">alert(\"" + HttpUtility.JavaScriptStringEncode(ex.Message) + "\");" + "document.location = \"CorpBase.aspx\";</script>";
                         }
                     }
                 }

@@ -44,57 +44,62 @@ namespace SiteBuilder.Web
             context.Set("pJobs", false);
 
             DbLib db = Common.GetDbLib();
-
-            // 背双语
-            DataTable dt = db.GetData("select * from tbl_SinglePage " + Common.GetLeftByLang("tbl_SinglePage", "PageID", "PageID_1") + " where SiteID = " + _siteInfo.GetInt("SiteID"));
-            DataReaderEx reader = new DataReaderEx(dt);
-
-            while (reader.MoveNext())
+            string html;
+            try
             {
-                if (reader.GetInt("PageType") == (int)Core.Constants.PageType.Histology && reader.GetString("Content").Length > 0)
+                // 背双语
+                DataTable dt = db.GetData("select * from tbl_SinglePage " + Common.GetLeftByLang("tbl_SinglePage", "PageID", "PageID_1") + " where SiteID = " + _siteInfo.GetInt("SiteID"));
+                DataReaderEx reader = new DataReaderEx(dt);
+
+                while (reader.MoveNext())
                 {
-                    context.Set("pHistology", true);
+                    if (reader.GetInt("PageType") == (int)Core.Constants.PageType.Histology && reader.GetString("Content").Length > 0)
+                    {
+                        context.Set("pHistology", true);
+                    }
+
+                    else if (reader.GetInt("PageType") == (int)Core.Constants.PageType.Culture && reader.GetString("Content").Length > 0)
+                    {
+                        context.Set("pCulture", true);
+                    }
+
+                    else if (reader.GetInt("PageType") == (int)Core.Constants.PageType.Growth && reader.GetString("Content").Length > 0)
+                    {
+                        context.Set("pGrowth", true);
+                    }
+
+                    else if (reader.GetInt("PageType") == (int)Core.Constants.PageType.Jobs && reader.GetString("Content").Length > 0)
+                    {
+                        context.Set("pJobs", true);
+                    }
                 }
 
-                else if (reader.GetInt("PageType") == (int)Core.Constants.PageType.Culture && reader.GetString("Content").Length > 0)
-                {
-                    context.Set("pCulture", true);
-                }
+                object objTemp = db.ExecuteScalar("select count(*) from tbl_Cert " + Common.GetLeftByLang("tbl_Cert", "CertID", "CertID_1") + " where SiteID = " + _siteInfo.GetInt("SiteID") + " AND CertType = " + (int)CertType.经营资质);
+                int icount = Convert.ToInt32(objTemp);
 
-                else if (reader.GetInt("PageType") == (int)Core.Constants.PageType.Growth && reader.GetString("Content").Length > 0)
+                if (icount > 0)
                 {
-                    context.Set("pGrowth", true);
-                }
+					context.Set("pQualification", true);
+				}
 
-                else if (reader.GetInt("PageType") == (int)Core.Constants.PageType.Jobs && reader.GetString("Content").Length > 0)
+                objTemp = db.ExecuteScalar("select count(*) from tbl_Cert " + Common.GetLeftByLang("tbl_Cert", "CertID", "CertID_1") + " where SiteID = " + _siteInfo.GetInt("SiteID") + " AND CertType = " + (int)CertType.生产许可);
+                icount = Convert.ToInt32(objTemp);
+
+                if (icount > 0)
                 {
-                    context.Set("pJobs", true);
-                }
+					context.Set("pCertificate", true);
+				}
+
+                context = Common.ParseCommonTemplate(context);
+
+                string strTemp = Common.GetTemplate("contact_left.html");
+
+                html = template.Render(template.Parse(strTemp), context);
             }
-
-            object objTemp = db.ExecuteScalar("select count(*) from tbl_Cert " + Common.GetLeftByLang("tbl_Cert", "CertID", "CertID_1") + " where SiteID = " + _siteInfo.GetInt("SiteID") + " AND CertType = " + (int)CertType.经营资质);
-            int icount = Convert.ToInt32(objTemp);
-
-            if (icount > 0)
+            finally
             {
-				context.Set("pQualification", true);
-			}
-
-            objTemp = db.ExecuteScalar("select count(*) from tbl_Cert " + Common.GetLeftByLang("tbl_Cert", "CertID", "CertID_1") + " where SiteID = " + _siteInfo.GetInt("SiteID") + " AND CertType = " + (int)CertType.生产许可);
-            icount = Convert.ToInt32(objTemp);
-
-            if (icount > 0)
-            {
-				context.Set("pCertificate", true);
-			}
-
-            context = Common.ParseCommonTemplate(context);
-
-            string strTemp = Common.GetTemplate("contact_left.html");
-
-            string html = template.Render(template.Parse(strTemp), context);
-
-            db.Close();
+                db.Close();
+            }
 
             return html;
         }

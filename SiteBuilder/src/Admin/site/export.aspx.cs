@@ -192,116 +192,122 @@ namespace SiteBuilder.Aspx
             var conn = @"PROVIDER=Microsoft.Jet.OLEDB.4.0;DATA Source=" + filename + ";";
             var rec = new DbLib(conn, "OleDbDriver");
             rec.Open();
-            var tables =
-                "tbl_SiteUser,tbl_SiteAdmin,tbl_Site,tbl_SinglePage,tbl_ProductClass,tbl_Product,tbl_PageConfig,tbl_Order,tbl_OnlineIM_Item,tbl_OnlineIM";
-            tables +=
-                ",tbl_Metier,tbl_Modules,tbl_Message,tbl_Menu,tbl_Links,tbl_DownClass,tbl_Down,tbl_Counter,tbl_Cert,tbl_ArticleClass,tbl_Article";
-            tables +=
-                ",Count_Year,Count_Visitor,Count_Site,Count_Month,Count_Local,Count_Browser,tbl_Skin";
-            tables +=
-                ",tbl_Site_en,tbl_Site_cn,tbl_SinglePage_en,tbl_SinglePage_cn,tbl_ProductClass_en,tbl_ProductClass_cn,tbl_Product_en,tbl_Product_cn";
-            tables +=
-                ",tbl_OnlineIM_Item_en,tbl_OnlineIM_Item_cn,tbl_Menu_en,tbl_Menu_cn,tbl_DownClass_en,tbl_DownClass_cn,tbl_Down_en,tbl_Down_cn";
-            tables +=
-                ",tbl_Cert_en,tbl_Cert_cn,tbl_ArticleClass_en,tbl_ArticleClass_cn,tbl_Article_en,tbl_Article_cn";
-            CopyTable(tables, conn, rec);
-            foreach (var table in tables.Split(','))
+            try
             {
-                var sql = "select top 1 * from " + table;
-                var exdt = dblib.GetData(sql);
-                string fiter = null;
-                //查找表中的SiteID字段
-                foreach (DataColumn dc in exdt.Columns)
+                var tables =
+                    "tbl_SiteUser,tbl_SiteAdmin,tbl_Site,tbl_SinglePage,tbl_ProductClass,tbl_Product,tbl_PageConfig,tbl_Order,tbl_OnlineIM_Item,tbl_OnlineIM";
+                tables +=
+                    ",tbl_Metier,tbl_Modules,tbl_Message,tbl_Menu,tbl_Links,tbl_DownClass,tbl_Down,tbl_Counter,tbl_Cert,tbl_ArticleClass,tbl_Article";
+                tables +=
+                    ",Count_Year,Count_Visitor,Count_Site,Count_Month,Count_Local,Count_Browser,tbl_Skin";
+                tables +=
+                    ",tbl_Site_en,tbl_Site_cn,tbl_SinglePage_en,tbl_SinglePage_cn,tbl_ProductClass_en,tbl_ProductClass_cn,tbl_Product_en,tbl_Product_cn";
+                tables +=
+                    ",tbl_OnlineIM_Item_en,tbl_OnlineIM_Item_cn,tbl_Menu_en,tbl_Menu_cn,tbl_DownClass_en,tbl_DownClass_cn,tbl_Down_en,tbl_Down_cn";
+                tables +=
+                    ",tbl_Cert_en,tbl_Cert_cn,tbl_ArticleClass_en,tbl_ArticleClass_cn,tbl_Article_en,tbl_Article_cn";
+                CopyTable(tables, conn, rec);
+                foreach (var table in tables.Split(','))
                 {
-                    if (dc.ColumnName == "SiteID")
+                    var sql = "select top 1 * from " + table;
+                    var exdt = dblib.GetData(sql);
+                    string fiter = null;
+                    //查找表中的SiteID字段
+                    foreach (DataColumn dc in exdt.Columns)
                     {
-                        fiter = "SiteID";
-                        break;
-                    }
-                    if (dc.ColumnName == "SiteID_1")
-                    {
-                        fiter = "SiteID_1";
-                        break;
-                    }
-                }
-                //根据情况添加WHERE条件子句
-                if (fiter != null)
-                {
-                    //含有SiteID
-                    sql = "select * from " + table + " where " + fiter + " = " + SiteID;
-                }
-                else
-                {
-                    sql = "select * from " + table;
-                }
-                //主模版数据只复制其中10个数据
-                if (table == "tbl_Skin")
-                {
-                    sql = "select top 10 * from " + table + " where SkinType=1 and SkinID <> '" +
-                          Site.GetString("Skin") + "' order by SkinID desc ";
-                }
-                var dt = dblib.GetData(sql);
-                rec.ExecuteNonQuery("delete from " + table);
-                for (var i = 0; i < dt.Rows.Count; i++)
-                {
-                    var ht = new Hashtable();
-                    foreach (DataColumn dc in dt.Columns)
-                    {
-                        ht[dc.ColumnName] = dt.Rows[i][dc];
-                        if (dc.DataType == typeof (string))
+                        if (dc.ColumnName == "SiteID")
                         {
-                            ht[dc.ColumnName] = (dt.Rows[i][dc] + "").Replace("'", "''");
+                            fiter = "SiteID";
+                            break;
                         }
-                        if (table == "tbl_Site" && dc.ColumnName == "Skin")
+                        if (dc.ColumnName == "SiteID_1")
                         {
-                            ht[dc.ColumnName] = "default";
-                        }
-                        if (table == "tbl_Site" && dc.ColumnName == "fIDProd" && (ht[dc.ColumnName] + "") == "3199")
-                        {
-                            ht[dc.ColumnName] = "3104";
-                        }
-                        if (table == "tbl_Site" && dc.ColumnName == "SN")
-                        {
-                            ht[dc.ColumnName] = fSNProd;
+                            fiter = "SiteID_1";
+                            break;
                         }
                     }
-                    rec.Insert(table, ht);
-                }
-                if (table == "tbl_Skin")
-                {
-                    //查找并添加当前正在使用的模版到数据列表
-                    var dt2 = dblib.GetData("select * from tbl_Skin where SkinID = '" + Site.GetString("Skin") + "'");
-                    var ht = new Hashtable();
-                    foreach (DataColumn dc in dt2.Columns)
+                    //根据情况添加WHERE条件子句
+                    if (fiter != null)
                     {
-                        ht[dc.ColumnName] = dt2.Rows[0][dc];
-                        if (dc.DataType == typeof (string))
+                        //含有SiteID
+                        sql = "select * from " + table + " where " + fiter + " = " + SiteID;
+                    }
+                    else
+                    {
+                        sql = "select * from " + table;
+                    }
+                    //主模版数据只复制其中10个数据
+                    if (table == "tbl_Skin")
+                    {
+                        sql = "select top 10 * from " + table + " where SkinType=1 and SkinID <> '" +
+                              Site.GetString("Skin") + "' order by SkinID desc ";
+                    }
+                    var dt = dblib.GetData(sql);
+                    rec.ExecuteNonQuery("delete from " + table);
+                    for (var i = 0; i < dt.Rows.Count; i++)
+                    {
+                        var ht = new Hashtable();
+                        foreach (DataColumn dc in dt.Columns)
                         {
-                            ht[dc.ColumnName] = (dt2.Rows[0][dc] + "").Replace("'", "''");
-                        }
-                        if (dc.ColumnName.ToLower() == "skinid" || dc.ColumnName.ToLower() == "skinname")
-                        {
-                            ht[dc.ColumnName] = "default";
-                        }
-                        //改为相关版本
-                        if (dc.ColumnName.ToLower() == "mark")
-                        {
-                            var sv = (dt2.Rows[0]["SkinID"] + "").Trim();
-                            if (sv.CompareTo("C104") > 0)
+                            ht[dc.ColumnName] = dt.Rows[i][dc];
+                            if (dc.DataType == typeof (string))
                             {
-                                ht[dc.ColumnName] = Cryptography.RC2Encrypt("default_1");
+                                ht[dc.ColumnName] = (dt.Rows[i][dc] + "").Replace("'", "''");
                             }
-                            else
+                            if (table == "tbl_Site" && dc.ColumnName == "Skin")
                             {
-                                ht[dc.ColumnName] = Cryptography.RC2Encrypt("default_0");
+                                ht[dc.ColumnName] = "default";
+                            }
+                            if (table == "tbl_Site" && dc.ColumnName == "fIDProd" && (ht[dc.ColumnName] + "") == "3199")
+                            {
+                                ht[dc.ColumnName] = "3104";
+                            }
+                            if (table == "tbl_Site" && dc.ColumnName == "SN")
+                            {
+                                ht[dc.ColumnName] = fSNProd;
                             }
                         }
+                        rec.Insert(table, ht);
                     }
-                    rec.Insert(table, ht);
+                    if (table == "tbl_Skin")
+                    {
+                        //查找并添加当前正在使用的模版到数据列表
+                        var dt2 = dblib.GetData("select * from tbl_Skin where SkinID = '" + Site.GetString("Skin") + "'");
+                        var ht = new Hashtable();
+                        foreach (DataColumn dc in dt2.Columns)
+                        {
+                            ht[dc.ColumnName] = dt2.Rows[0][dc];
+                            if (dc.DataType == typeof (string))
+                            {
+                                ht[dc.ColumnName] = (dt2.Rows[0][dc] + "").Replace("'", "''");
+                            }
+                            if (dc.ColumnName.ToLower() == "skinid" || dc.ColumnName.ToLower() == "skinname")
+                            {
+                                ht[dc.ColumnName] = "default";
+                            }
+                            //改为相关版本
+                            if (dc.ColumnName.ToLower() == "mark")
+                            {
+                                var sv = (dt2.Rows[0]["SkinID"] + "").Trim();
+                                if (sv.CompareTo("C104") > 0)
+                                {
+                                    ht[dc.ColumnName] = Cryptography.RC2Encrypt("default_1");
+                                }
+                                else
+                                {
+                                    ht[dc.ColumnName] = Cryptography.RC2Encrypt("default_0");
+                                }
+                            }
+                        }
+                        rec.Insert(table, ht);
+                    }
                 }
+                rec.ExecuteNonQuery("update tbl_site set DomainName = '',DemoSite=0");
             }
-            rec.ExecuteNonQuery("update tbl_site set DomainName = '',DemoSite=0");
-            rec.Close();
+            finally
+            {
+                rec.Close();
+            }
         }
 
         private void CopyTable(string query, string connstring, DbLib rec)

@@ -8,12 +8,14 @@ namespace SiteBuilder.Web
     {
         public static void DoRestore()
         {
-            DoUpdateData();
-            DoCopyFolder();
-            SaveNote(" \t自动执行恢复数据成功");
+            bool updated = DoUpdateData();
+            if (DoCopyFolder() && updated)
+            {
+                SaveNote(" \t自动执行恢复数据成功");
+            }
         }
 
-        public static void DoUpdateData()
+        public static bool DoUpdateData()
         {
 
             DbLib dl = Common.GetDbLib();
@@ -27,10 +29,12 @@ namespace SiteBuilder.Web
                 dl.ExecuteNonQuery(sql);
 
                 dl.Close();
+                return true;
             }
             catch (Exception ex)
             {
                 SaveNote("执行恢复数据时发生错误..." + ex.ToString());
+                return false;
             }
             finally
             {
@@ -41,7 +45,7 @@ namespace SiteBuilder.Web
             }
         }
 
-        public static void DoCopyFolder()
+        public static bool DoCopyFolder()
         {
             string currentPath = AppDomain.CurrentDomain.BaseDirectory;
             if (!currentPath.EndsWith("\\"))
@@ -55,10 +59,12 @@ namespace SiteBuilder.Web
             try
             {
                 Velleto.Common.Util.CopyFolder(DemoFolder, siteFolder, true);
+                return true;
             }
             catch (Exception ex)
             {
                 SaveNote("复制文件出错:" + ex.Message);
+                return false;
             }
 
         }

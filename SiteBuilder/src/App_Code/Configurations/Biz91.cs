@@ -62,7 +62,7 @@ namespace SEOClass
                 }
                 catch (Exception ex)
                 {
-                    result = "<script type=\"text/javascript\">alert(\"" + ex.Message + "\");document.location = \"CorpBase.aspx\";</script>";
+                    result = "<script type=\"text/javascript\">alert(\"" + HttpUtility.JavaScriptStringEncode(ex.Message) + "\");document.location = \"CorpBase.aspx\";</script>";
                 }
                 finally
                 {
@@ -111,8 +111,14 @@ namespace SEOClass
                 if (r.Length == 2 && string.IsNullOrEmpty(Common.GetSiteInfo().GetString("LoginSign")))
                 {
                     Velleto.Db.DbLib ldl = Common.GetDbLib();
-                    ldl.ExecuteNonQuery(string.Format("update tbl_Site set LoginSign='{0}' where SiteID={1}", r[1].Replace("'", "''"), Common.GetSiteInfo().GetInt("SiteID")));
-                    ldl.Close();
+                    try
+                    {
+                        ldl.ExecuteNonQuery(string.Format("update tbl_Site set LoginSign='{0}' where SiteID={1}", r[1].Replace("'", "''"), Common.GetSiteInfo().GetInt("SiteID")));
+                    }
+                    finally
+                    {
+                        ldl.Close();
+                    }
                 }
                 wc.Dispose();
                 switch (r[0])
@@ -140,7 +146,7 @@ namespace SEOClass
             }
             catch (Exception ex)
             {
-                result = "<script type=\"text/javascript\">alert(\"" + ex.Message + "\");document.location = \"CorpBase.aspx\";</script>";
+                result = "<script type=\"text/javascript\">alert(\"" + HttpUtility.JavaScriptStringEncode(ex.Message) + "\");document.location = \"CorpBase.aspx\";</script>";
             }
             finally
             {

@@ -114,7 +114,7 @@ namespace SiteBuilder.Modules
 			Activa.LazyParser.ParserContext ctx = this.SetPublicTplVars(dataAdapter);
 			HttpRequest Request = HttpContext.Current.Request;
 			int pageno = 1;
-			if (!string.IsNullOrEmpty(Request["PageNo"])) { pageno = Convert.ToInt32("0" + Request["PageNo"]); }
+			if (!int.TryParse(Request["PageNo"], out pageno) || pageno < 1) { pageno = 1; }
 			int pagesize = this.Param_ShowNum;
 			int StartRcd = (pageno - 1) * pagesize;
 			string wherestr = "tbl_Down.SiteID = "+dataAdapter.WebSiteInfo.GetString("SiteID")+" AND Status = 1 ";

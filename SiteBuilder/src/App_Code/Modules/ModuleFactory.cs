@@ -38,8 +38,15 @@ namespace SiteBuilder.Modules
         {
             string sql = "select * from tbl_Modules where ModuleID = " + ModuleID;
             Velleto.Db.DbLib db = SiteBuilder.Web.Common.GetDbLib();
-            DataTable dt = db.GetData(sql);
-            db.Close();
+            DataTable dt;
+            try
+            {
+                dt = db.GetData(sql);
+            }
+            finally
+            {
+                db.Close();
+            }
             if (dt.Rows.Count == 1)
             {
                 return CreateInstance(dt.Rows[0]);

@@ -84,7 +84,7 @@ namespace SiteBuilder.Modules
                 playerpath = playerpath + "<param name='CENTER' value='0'>";
                 playerpath = playerpath + "<param name='MAINTAINASPECT' value='0'>";
                 playerpath = playerpath + "<param name='BACKGROUNDCOLOR' value='#000000'>";
-                playerpath = playerpath + "<embed SRC type='audio/x-pn-realaudio-plugin' CONSOLE='Clip1' CONTROLS='ImageWindow' HEIGHT='" + this.Param_Height + "' WIDTH='" + this.Param_Width + "' AUTOSTART='true'>";
+                playerpath = playerpath + "<embed SRC='" + this.Param_Src + "' type='audio/x-pn-realaudio-plugin' CONSOLE='Clip1' CONTROLS='ImageWindow' HEIGHT='" + this.Param_Height + "' WIDTH='" + this.Param_Width + "' AUTOSTART='true'>";
                 playerpath = playerpath + "</object>";
             }
             else

@@ -45,7 +45,7 @@ namespace Velleto.Common
 
         public static string GetRandomString(int len)
         {
-            Random rnd = new Random();
+            Random rnd = new Random(Guid.NewGuid().GetHashCode());
             StringBuilder result = new StringBuilder();
             for (int i = 0; i < len; i++)
             {
@@ -381,7 +381,7 @@ namespace Velleto.Common
         /// <returns></returns>
         public static string WebRequest(string Url, string method, string TargetUrlEncoding, byte[] data, string user, string password)
         {
-            System.Net.WebClient MyWebClient = new System.Net.WebClient();
+            using System.Net.WebClient MyWebClient = new System.Net.WebClient();
             if (user != null)
             {
                 MyWebClient.Credentials = new System.Net.NetworkCredential(user, password);//登陆时用到的用户名 密码
@@ -393,8 +393,8 @@ namespace Velleto.Common
             }
             else
             {
-                Stream myStream = MyWebClient.OpenRead(Url);
-                System.IO.StreamReader myReader = new System.IO.StreamReader(myStream, System.Text.Encoding.GetEncoding(TargetUrlEncoding));
+                using Stream myStream = MyWebClient.OpenRead(Url);
+                using System.IO.StreamReader myReader = new System.IO.StreamReader(myStream, System.Text.Encoding.GetEncoding(TargetUrlEncoding));
                 string returnStr = myReader.ReadToEnd();
                 myReader.Close();
 
@@ -500,7 +500,7 @@ namespace Velleto.Common
         /// <returns></returns>
         public static string SocketHttpRequest(string Host, int Port, string Path, string Method, byte[] data)
         {
-            TcpClient TClient = new TcpClient(Host, Port);
+            using TcpClient TClient = new TcpClient(Host, Port);
             TClient.SendTimeout = 1000; TClient.ReceiveTimeout = 1000;
             Stream ClientStream = TClient.GetStream();
             string vbCrLf = "\r\n"; //换行符
@@ -508,7 +508,7 @@ namespace Velleto.Common
             if (Method.ToLower() == "post")
             {
                 sendStr += "Content-Type: application/x-www-form-urlencoded" + vbCrLf;
-                sendStr += "Content-Length: " + data.Length + vbCrLf;
+                sendStr += "Content-Length: " + (data == null ? 0 : data.Length) + vbCrLf;
             }
             sendStr += "Host: " + Host + vbCrLf;
             sendStr += "Connection: Close" + vbCrLf + vbCrLf; //连接关闭

@@ -108,7 +108,7 @@ namespace SiteBuilder.Modules
             string flash = "";
             if (Param_Src != "")
             {
-                if (Param_Src.EndsWith(".swf"))
+                if (Param_Src.ToLower().EndsWith(".swf"))
                 {
                     FlashInfo info = null;
                     try
@@ -116,7 +116,7 @@ namespace SiteBuilder.Modules
                         if (Param_Src.ToLower().StartsWith("http://")
                             || Param_Src.ToLower().StartsWith("https://"))
                         {
-                            WebClient wc = new WebClient();
+                            using WebClient wc = new WebClient();
                             byte[] bt = wc.DownloadData(Param_Src);
                             MemoryStream ms = new MemoryStream( bt);
                             info = new FlashInfo( ms);

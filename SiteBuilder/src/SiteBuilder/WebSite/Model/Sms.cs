@@ -88,10 +88,10 @@ namespace SiteBuilder.Web
                 stream.Write(postdatabytes, 0, postdatabytes.Length);
 
             }
-            WebResponse wr = request.GetResponse();
+            using WebResponse wr = request.GetResponse();
             //接收返回值
             Stream s = wr.GetResponseStream();
-            StreamReader sr = new StreamReader(s, System.Text.Encoding.Default);
+            using StreamReader sr = new StreamReader(s, System.Text.Encoding.Default);
             while ((readline = sr.ReadLine()) != null)
             {
                 ret = ret + readline;

@@ -220,7 +220,7 @@ namespace Velleto.Db
         /// <returns>返回DataTable对象的SQL查询结果</returns>
         public DataTable GetData(string sql,int FirstResult,int MaxResult)
         {
-            IDataReader dr = ExecuteReader(sql);
+            using IDataReader dr = ExecuteReader(sql);
             DataTable ScmDt = dr.GetSchemaTable();
             DataTable dt = new DataTable();
             for (int x = 0; x < ScmDt.Rows.Count; x++)
@@ -230,7 +230,7 @@ namespace Velleto.Db
             }
             for (int x = 0; x < FirstResult; x++)
             {
-                dr.Read();
+                if (!dr.Read()) break;
             }
             int rowCount = 0;
             while (dr.Read() && (rowCount < MaxResult || MaxResult == -1))
